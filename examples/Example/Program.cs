@@ -14,6 +14,7 @@ namespace Example
             string cipher = AESEncryptionDecryption.EncryptString("00112233445566778899AABBCCDDEEFF", "000102030405060708090A0B0C0D0E0F");
             Console.WriteLine("AES-128 encrypt: " + cipher);
             Console.WriteLine("AES-128 decrypt: " + AESEncryptionDecryption.DecryptString(cipher, "000102030405060708090A0B0C0D0E0F"));
+            ShowTls();
         }
     }
 }
