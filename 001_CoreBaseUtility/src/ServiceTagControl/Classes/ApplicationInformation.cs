@@ -137,8 +137,8 @@ namespace CoreBaseUtility.ServiceTagControl.Classes
                     {
                         ModuleInformation additional = new ModuleInformation(
                             moduleName,
-                            versionInfo.ProductMajorPart + "." +
-                            versionInfo.ProductMinorPart + "." +
+                            versionInfo.FileMajorPart + "." +
+                            versionInfo.FileMinorPart + "." +
                                            versionInfo.FileBuildPart + "." +
                                            versionInfo.FilePrivatePart);
 
