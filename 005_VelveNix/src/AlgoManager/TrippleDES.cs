@@ -1,6 +1,5 @@
 using VelveNix.Common;
 using VelveNix.Exceptions;
-using VelveNix.Logging;
 using System;
 using System.Security.Cryptography;
 using System.Text;

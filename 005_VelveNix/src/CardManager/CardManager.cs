@@ -1,5 +1,4 @@
 using GALVENIX.IO.SmartCard.DataTypes;
-using GALVENIX.IO.SmartCard.MiddleWareTypes;
 using System;
 using System.Linq;
 using System.Collections.Generic;
@@ -10,10 +9,6 @@ using VelveNix.Exceptions;
 using VelveNix.CommandsManager;
 using VelveNix.Models.Configurations;
 using VelveNix.Service;
-using VelveNix.SCP02;
-using VelveNix.SCP03;
-using VelveNix.SCP81;
-using VelveNix.Advanced;
 using VelveNix.SessionManager;
 namespace VelveNix.CardManager
 {
@@ -467,6 +462,39 @@ namespace VelveNix.CardManager
                 sessionManager = null;
             }
         }
+
+        /// <summary>
+        /// Not supported here; packages and applets are loaded and installed by the loader
+        /// (LoaderExecution).
+        /// </summary>
+        public void LoadPackage()
+        {
+            throw new NotSupportedException();
+        }
+
+        /// <summary>
+        /// Not supported here; packages are deleted with DeleteApplet, which deletes every checked item.
+        /// </summary>
+        public void DeletePackage()
+        {
+            throw new NotSupportedException();
+        }
+
+        /// <summary>
+        /// Not supported here; see LoadPackage.
+        /// </summary>
+        public void LoadApplet()
+        {
+            throw new NotSupportedException();
+        }
+
+        /// <summary>
+        /// Not supported here; see LoadPackage.
+        /// </summary>
+        public void InstallApplet()
+        {
+            throw new NotSupportedException();
+        }
         #endregion
         #region "Private Methods"
         /// <summary>
@@ -599,9 +627,8 @@ namespace VelveNix.CardManager
                     // request the next occurrence.
                     while (response.Sw1Sw2_Equals("6310"))
                     {
-                        // P2 + 1 is written in decimal, which equals hex only for P2 values 0 to
-                        // 8. With P2 00 the repeat sends 01.
-                        response = TransmitCommand(new ApduCommand(cmd.Remove(6, 2).Insert(6, (Convert.ToUInt16(command.P2) + 1).ToString().PadLeft(2, '0'))), true);
+                        // P2 + 1 is written as two hex digits. With P2 00 the repeat sends 01.
+                        response = TransmitCommand(new ApduCommand(cmd.Remove(6, 2).Insert(6, (Convert.ToUInt16(command.P2) + 1).ToString("X2"))), true);
                         response = TransmitCommand(CommandBuilder.GetResponseCommand(response.Sw2), false);
                         string tmpresult = UnWrapResponseData(response.ResponseData);
                         results += tmpresult;
@@ -623,7 +650,7 @@ namespace VelveNix.CardManager
                         while (true)
                         {
                             ApduCommand cmdGetResponse;
-                            response = TransmitCommand(new ApduCommand(cmd.Remove(6, 2).Insert(6, (Convert.ToUInt16(command.P2) + 1).ToString().PadLeft(2, '0'))), true);
+                            response = TransmitCommand(new ApduCommand(cmd.Remove(6, 2).Insert(6, (Convert.ToUInt16(command.P2) + 1).ToString("X2"))), true);
                             if (response != null && response.Sw1_Equals((byte)0x91))
                             {
                                 string tmpresult = PORHelper.FetchedDataFromHttpResponse(sessionManager, response, out finalRsp);
@@ -721,9 +748,8 @@ namespace VelveNix.CardManager
                         {
                             data = UnWrapResponseData(response.ResponseData);
                             string versionNumber = string.Empty;
-                            // Only data that begins with tag FF21 followed by the expected text is
-                            // parsed.
-                            if (response != null && data.StartsWith("FF21" + response.Sw2))
+                            // Only data that begins with tag FF21 is parsed.
+                            if (response != null && data.StartsWith("FF21"))
                             {
                                 // Drops the FF21 tag and its one-byte length (6 hex chars),
                                 // leaving the inner TLVs 81, 82 and 83.
@@ -1184,14 +1210,18 @@ namespace VelveNix.CardManager
                             allEntriesAreYetToBeFetched = false;
                         else
                         {
-                            if (response != null && !response.Sw1_Equals((byte)0x61))
-                                throw new VelveNixException("Get Status List Applets (Suite) returns the status " + response);
-                            //Get Response is required to be sent immediatly after the Get Status List Applets (Suite) command as the data returned will not be wrapped in this case.
-                            //Which means that the second byte in response data is not the length of first entrie in response data which will create problem in parsing.
-                            command = CommandBuilder.GetResponseCommand(response.Sw2);
-                            response = TransmitCommand(command, false);
-                            if (response == null)
-                                throw new VelveNixException("A communications error with the smart card has been detected. Retry the operation.");
+                            // A last page answered with 9000 carries its data directly.
+                            if (!response.Sw1Sw2.Equals("9000"))
+                            {
+                                if (response != null && !response.Sw1_Equals((byte)0x61))
+                                    throw new VelveNixException("Get Status List Applets (Suite) returns the status " + response);
+                                //Get Response is required to be sent immediatly after the Get Status List Applets (Suite) command as the data returned will not be wrapped in this case.
+                                //Which means that the second byte in response data is not the length of first entrie in response data which will create problem in parsing.
+                                command = CommandBuilder.GetResponseCommand(response.Sw2);
+                                response = TransmitCommand(command, false);
+                                if (response == null)
+                                    throw new VelveNixException("A communications error with the smart card has been detected. Retry the operation.");
+                            }
 
                             if (response != null && response.Sw1Sw2.Equals("6310"))
                                 allEntriesAreYetToBeFetched = false;
@@ -1467,16 +1497,20 @@ namespace VelveNix.CardManager
                                 allEntriesAreYetToBeFetched = false;
                             else
                             {
-                                if (response != null && !response.Sw1_Equals((byte)0x61))
-                                    throw new VelveNixException("Get Status List Packages-Applets (Suite) returns the status " + response);
-                                //Get Response is required to be sent immediatly after the Get Status List Packages-Applets (Suite) command as the data returned will not be wrapped in this case.
-                                //Which means that the second byte in response data is not the length of first entrie in response data which will create problem in parsing.
-                                command = CommandBuilder.GetResponseCommand(response.Sw2);
-                                response = TransmitCommand(command, false);
-                                // A null Get Response here ends the link scan quietly rather than
-                                // throwing.
-                                if (response == null)
-                                    return;
+                                // A last page answered with 9000 carries its data directly.
+                                if (!response.Sw1Sw2.Equals("9000"))
+                                {
+                                    if (response != null && !response.Sw1_Equals((byte)0x61))
+                                        throw new VelveNixException("Get Status List Packages-Applets (Suite) returns the status " + response);
+                                    //Get Response is required to be sent immediatly after the Get Status List Packages-Applets (Suite) command as the data returned will not be wrapped in this case.
+                                    //Which means that the second byte in response data is not the length of first entrie in response data which will create problem in parsing.
+                                    command = CommandBuilder.GetResponseCommand(response.Sw2);
+                                    response = TransmitCommand(command, false);
+                                    // A null Get Response here ends the link scan quietly rather than
+                                    // throwing.
+                                    if (response == null)
+                                        return;
+                                }
 
                                 if (response != null && response.Sw1Sw2.Equals("6310"))
                                     allEntriesAreYetToBeFetched = false;
@@ -1524,10 +1558,6 @@ namespace VelveNix.CardManager
 
                         if (CheckIfexpandedIdSelectedDataFormat())
                         {
-                            if (CheckIfexpandedIdSelectedDataFormat())
-                            {
-                                tmpData = CommonUtility.ParseExpandedResponse(tmpData);
-                            }
                             tmpData = CommonUtility.ParseExpandedResponse(tmpData);
                         }
                         FillLinksPackageToAppletCardItem(ref cardItems, HexStringConverter.ToByteArray(tmpData, HexStringConverter.HexSeparator.None));
@@ -1807,7 +1837,7 @@ namespace VelveNix.CardManager
         /// </summary>
         /// <param name="statusCode">POR response status code.</param>
         /// <returns>returns the POR Description</returns>
-        private string GetPorResponseStatusDescription(string statusCode)
+        internal static string GetPorResponseStatusDescription(string statusCode)
         {
             switch (statusCode)
             {

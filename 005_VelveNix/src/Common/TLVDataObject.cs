@@ -3,7 +3,6 @@ namespace VelveNix.Common
     using System;
     using System.Collections.Generic;
     using System.Diagnostics;
-    using TA.Ide.CAP;
 
     /// <summary>
     /// TLV data object, data will be encoded according to configured TagCoding and LengthCoding

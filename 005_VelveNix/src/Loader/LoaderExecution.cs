@@ -270,9 +270,8 @@ namespace VelveNix.Loader
         }
 
         /// <summary>
-        /// expectedResponse is overwritten from apduItem.ExpectedData on entry, so the argument
-        /// passed in is never used. Script commands build an item with no ExpectedData, so their
-        /// bracketed data is not compared.
+        /// The expected data is the item's ExpectedData when it has one; otherwise the argument,
+        /// which carries the bracketed data of a script command.
         /// </summary>
         private void ExecuteAPDU(object item, string expectedResponse = "", bool isRoolLevel = false)
         {
@@ -280,7 +279,8 @@ namespace VelveNix.Loader
             ApduResponse apduResponse = null;
             string decryptHex = string.Empty;
 
-            expectedResponse = apduItem.ExpectedData;
+            if (!string.IsNullOrEmpty(apduItem.ExpectedData))
+                expectedResponse = apduItem.ExpectedData;
             if (isRoolLevel == true)
             {
                 apduResponse = sessionManager.TransmitCommand(new ApduCommand(apduItem.ApduCommand));
@@ -289,10 +289,9 @@ namespace VelveNix.Loader
             {
                 if (sessionManager.OverConfiguration != null)
                 {
-                    // Under an SCP80 outer configuration the command is not sent. It replaces
-                    // FinalCommand with "=", while package and applet commands append with "+=".
-                    // Only the last APDU of a security item is therefore kept.
-                    FinalCommand = apduItem.ApduCommand;
+                    // Under an SCP80 outer configuration the command is not sent. It is appended
+                    // to FinalCommand, like the package and applet commands.
+                    FinalCommand += apduItem.ApduCommand;
                     return;
                 }
 
@@ -548,17 +547,17 @@ namespace VelveNix.Loader
         }
 
         /// <summary>
-        /// Only one keyset is used, in this order of preference: SCP80, then SCP81, then CATTP. AID
-        /// is cleared because this session targets no security domain.
+        /// The keyset of the selected protocol is used. AID is cleared because this session
+        /// targets no security domain.
         /// </summary>
         private void ExecuteCommunicationProtocol(object item)
         {
             var comProtol = item as LoaderItemCommunicationProtocol;
 
             object configuration;
-            if (comProtol.SelectedSCP80Keyset != null)
+            if (comProtol.SelectedProtocol == CommunicationProtocol.SCP80)
                 configuration = comProtol.SelectedSCP80Keyset;
-            else if (comProtol.SelectedSCP81Keyset != null)
+            else if (comProtol.SelectedProtocol == CommunicationProtocol.SCP81)
                 configuration = comProtol.SelectedSCP81Keyset;
             else
                 configuration = comProtol.SelectedCATTPKeyset;
@@ -586,7 +585,7 @@ namespace VelveNix.Loader
             var securityProtocol = item as LoaderItemSecurityProtocol;
 
             object configuration;
-            if (securityProtocol.SelectedSCP02Keyset != null)
+            if (securityProtocol.SelectedProtocol == SecurityProtocol.SCP02)
                 configuration = securityProtocol.SelectedSCP02Keyset;
             else
                 configuration = securityProtocol.SelectedSCP03Keyset;
@@ -660,7 +659,7 @@ namespace VelveNix.Loader
 
             LoaderPackageViewModel loaderPackageViewModel = new LoaderPackageViewModel(package, null);
             List<byte[]> loadDataBlock = null;
-            if (package.LoaderFileType == LoaderFileType.IJCFile)
+            if (package.LoaderFileType == LoaderFileType.IJC_CAP)
             {
                 var ijcFileOrFolerPath = Path.GetFullPath(Path.Combine(ConfigurationManager.GetConfiguration("General", "InputOutputPath").Value, package.IJCFileName));
 
@@ -903,20 +902,20 @@ namespace VelveNix.Loader
         }
 
         /// <summary>
-        /// This prefixes hex data with a length. Up to 128 bytes the length is one byte. From 129
-        /// to 255 it is "81" plus one byte. Above 255 it throws. For example, 100 bytes gives "64",
+        /// This prefixes hex data with a BER length. Up to 127 bytes the length is one byte. From
+        /// 128 to 255 it is "81" plus one byte. Above 255 it throws. For example, 100 bytes gives "64",
         /// and 200 bytes gives "81C8".
         /// </summary>
         public string DataLenGreaterThan255(string Data)
         {
             int data = (Data.Replace(" ", "").Length) / 2;
             string BufferString = "";
-            if (data <= 128)
+            if (data < 128)
             {
                 BufferString = HexStringConverter.DecimalToHexString(data)
                     + Data.Replace(" ", "");
             }
-            else if (data > 128 && data < 256)
+            else if (data >= 128 && data < 256)
             {
                 BufferString = "81" + HexStringConverter.DecimalToHexString(data)
                     + Data.Replace(" ", "");
@@ -1181,7 +1180,7 @@ namespace VelveNix.Loader
                     commandResult = new ApduResponse(PORHelper.StatusWord_LastExecutedCommand);
                 }
 
-                if (commandResult == null && commandResult.Sw1 != 97 && commandResult.Sw1 != 144)
+                if (commandResult == null || commandResult.Sw1 != 97 && commandResult.Sw1 != 144)
                 {
                     RaiseCustomMessageSent(new GenericEventArgs<string>("Package Loading Fail"));
                     throw new VelveNixException("Package Loading Fail.");

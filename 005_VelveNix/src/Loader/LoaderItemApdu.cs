@@ -42,7 +42,7 @@ namespace VelveNix.Loader
 
         public string ImagePath
         {
-            get { return "/GarbeNix;component/Resources/Images/" + (m_IsItemEnabled ? "Apdu.ico" : "Apdu_Gray.ico"); }
+            get { return "/VelveNix;component/Resources/Images/" + (m_IsItemEnabled ? "Apdu.ico" : "Apdu_Gray.ico"); }
         }
 
         public string Name

@@ -95,7 +95,7 @@ namespace VelveNix.Loader
 
         public string ImagePath
         {
-            get { return "/GarbeNix;component/Resources/Images/" + (m_IsItemEnabled ? "Applet.ico" : "Applet_Gray.ico"); }
+            get { return "/VelveNix;component/Resources/Images/" + (m_IsItemEnabled ? "Applet.ico" : "Applet_Gray.ico"); }
         }
 
         public string Name

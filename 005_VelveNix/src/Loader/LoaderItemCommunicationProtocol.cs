@@ -49,7 +49,7 @@ namespace VelveNix.Loader
 
         public string ImagePath
         {
-            get { return "/GarbeNix;component/Resources/Images/" + (m_IsItemEnabled ? "CommunicationProtocol.ico" : "CommunicationProtocol_Gray.ico"); }
+            get { return "/VelveNix;component/Resources/Images/" + (m_IsItemEnabled ? "CommunicationProtocol.ico" : "CommunicationProtocol_Gray.ico"); }
         }
 
         public ObservableCollection<object> Items

@@ -523,9 +523,8 @@ namespace VelveNix.SecurityProtocolManager
                 }
                 else
                 {
-                    // Here the length byte is the hex-digit count of the header, not the byte
-                    // count used in other envelopes.
-                    envolopeDataAvailable = new ApduCommand(HexStringConverter.FromByte(ResourceManager.ClassByte) + "C2000010D60E99010982028281B8028100B701" + HexStringConverter.DecimalToHexString(fullChannelData.Length));
+                    // The length byte is the byte count of the channel data, as in the other envelopes.
+                    envolopeDataAvailable = new ApduCommand(HexStringConverter.FromByte(ResourceManager.ClassByte) + "C2000010D60E99010982028281B8028100B701" + HexStringConverter.DecimalToHexString(fullChannelData.Length / 2));
                     envolopeDataAvailableResponse = TransmitCommand(envolopeDataAvailable);
                     if (Counter < 1099511627775)
                     {
@@ -771,19 +770,17 @@ namespace VelveNix.SecurityProtocolManager
                 switch (this.configuration.OTA_KICAlgoMode)
                 {
 
-                    case KICAlgoMode.DES_ECB:
-                    case KICAlgoMode.DES_CBC:
-                    case KICAlgoMode.TripleDES_ECB:
-                    case KICAlgoMode.TripleDES_CBC:
+                    case KICAlgoMode.TDESInOuterCBCMode2keys:
+                    case KICAlgoMode.TDESInOuterCBCMode3Keys:
                         _returnArray = TrippleDES.Decrypt(
                             HexStringConverter.ToByteArray(this.configuration.OTA_KeyKIC, HexStringConverter.HexSeparator.None),
                             icv,
                             HexStringConverter.ToByteArray(_responseData, HexStringConverter.HexSeparator.Space), System.Security.Cryptography.CipherMode.CBC, PaddingMode.Zeros);
                         break;
 
-                    case KICAlgoMode.AES_128:
-                    case KICAlgoMode.AES_192:
-                    case KICAlgoMode.AES_256:
+                    case KICAlgoMode.AESInCBCMode128Bit:
+                    case KICAlgoMode.AESInCBCMode192Bit:
+                    case KICAlgoMode.AESInCBCMode256Bit:
                         icv = new byte[16];
                         _returnArray = AES.Decrypt(HexStringConverter.ToByteArray(this.configuration.OTA_KeyKIC, HexStringConverter.HexSeparator.None), icv, HexStringConverter.ToByteArray(_responseData, HexStringConverter.HexSeparator.None), System.Security.Cryptography.CipherMode.CBC, PaddingMode.Zeros);
                         break;
@@ -1144,7 +1141,7 @@ namespace VelveNix.SecurityProtocolManager
 
                 if (response != null && response.ResponseData.Length > 2)
                 {
-                    string por_StatusDescription = PORHelper.GetPorResponseStatusDescription(response.ResponseData.Substring(response.ResponseData.Length - 2).ToUpper());
+                    string por_StatusDescription = CardManager.CardManager.GetPorResponseStatusDescription(response.ResponseData.Substring(response.ResponseData.Length - 2).ToUpper());
                     if (!string.IsNullOrEmpty(por_StatusDescription))
                     {
                         throw new VelveNixException("Invalid response data.\nResponse Status Code is: " + por_StatusDescription);
@@ -1751,18 +1748,16 @@ namespace VelveNix.SecurityProtocolManager
                     {
                         switch (this.configuration.OTA_KIDAlgoMode)
                         {
-                            case KIDAlgoMode.DES_ECB_CMAC:
-                            case KIDAlgoMode.DES_CBC_CMAC:
-                            case KIDAlgoMode.TripleDES_ECB_CMAC:
-                            case KIDAlgoMode.TripleDES_CBC_CMAC:
+                            case KIDAlgoMode.TDESInOuterCBCMode2keys:
+                            case KIDAlgoMode.TDESInOuterCBCMode3keys:
                                 macArray = TrippleDES.GetMAC(HexStringConverter.ToByteArray(this.configuration.OTA_KeyKID, HexStringConverter.HexSeparator.None),
                                     HexStringConverter.ToByteArray(cnkmsgDataToBeChecked, HexStringConverter.HexSeparator.Space),
                                     PaddingMode.Zeros, this.macLenValue);
                                 break;
 
-                            case KIDAlgoMode.AES_128_CMAC:
-                            case KIDAlgoMode.AES_192_CMAC:
-                            case KIDAlgoMode.AES_256_CMAC:
+                            case KIDAlgoMode.AESInCMACMode128Bit:
+                            case KIDAlgoMode.AESInCMACMode192Bit:
+                            case KIDAlgoMode.AESInCMACMode256Bit:
                                 macArray = AES.MacFrom_CMAC(this.configuration.OTA_KeyKID, cnkmsgDataToBeChecked, this.macLenValue);
                                 break;
                         }
@@ -1804,18 +1799,16 @@ namespace VelveNix.SecurityProtocolManager
                 byte[] _returnArray = null;
                 switch (this.configuration.OTA_KICAlgoMode)
                 {
-                    case KICAlgoMode.DES_ECB:
-                    case KICAlgoMode.DES_CBC:
-                    case KICAlgoMode.TripleDES_ECB:
-                    case KICAlgoMode.TripleDES_CBC:
+                    case KICAlgoMode.TDESInOuterCBCMode2keys:
+                    case KICAlgoMode.TDESInOuterCBCMode3Keys:
                         _returnArray = TrippleDES.Encrypt(HexStringConverter.ToByteArray(configuration.OTA_KeyKIC, HexStringConverter.HexSeparator.None),
                             icv, HexStringConverter.ToByteArray(dataToBeCyphered, HexStringConverter.HexSeparator.Space),
                             System.Security.Cryptography.CipherMode.CBC, PaddingMode.Zeros);
                         break;
 
-                    case KICAlgoMode.AES_128:
-                    case KICAlgoMode.AES_192:
-                    case KICAlgoMode.AES_256:
+                    case KICAlgoMode.AESInCBCMode128Bit:
+                    case KICAlgoMode.AESInCBCMode192Bit:
+                    case KICAlgoMode.AESInCBCMode256Bit:
                         icv = new byte[16];
                         _returnArray = AES.Encrypt(HexStringConverter.ToByteArray(configuration.OTA_KeyKIC, HexStringConverter.HexSeparator.None), icv, HexStringConverter.ToByteArray(dataToBeCyphered, HexStringConverter.HexSeparator.None), System.Security.Cryptography.CipherMode.CBC, PaddingMode.Zeros);
                         break;
@@ -1852,7 +1845,7 @@ namespace VelveNix.SecurityProtocolManager
             // Any CRC mode other than CRC16 is treated as 4 bytes.
             this.crcByteValue = this.configuration.OTA_CRCMode == CRCMode.CRC16 ? 2 : 4;
 
-            this.isPorRequired = this.configuration.OTA_PORStatus != PORStatus.POR_Off ? true : false;
+            this.isPorRequired = this.configuration.OTA_PORStatus != PORStatus.NoPOR ? true : false;
 
             if (this.configuration.OTA_PORSecurity.Equals(PORSecurity.Ciphering) ||
                 this.configuration.OTA_PORSecurity.Equals(PORSecurity.CryptographicChecksumWithCiphering) ||

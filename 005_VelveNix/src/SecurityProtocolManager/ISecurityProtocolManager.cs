@@ -23,6 +23,13 @@ namespace VelveNix.SecurityProtocolManager
         ApduResponse TransmitCommand(ApduCommand command, bool isWrappingRequired = false);
 
         /// <summary>
+        /// Unwraps the response data of the card
+        /// </summary>
+        /// <param name="dataToBeUnWrapped">The response data as hex</param>
+        /// <returns>The clear response data</returns>
+        string UnWrappResponseData(string dataToBeUnWrapped);
+
+        /// <summary>
         /// Closes the session
         /// </summary>
         /// <returns>TRUE if session is closed</returns>

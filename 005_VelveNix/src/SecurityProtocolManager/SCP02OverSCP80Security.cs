@@ -10,7 +10,6 @@ using VelveNix.Exceptions;
 using System.Globalization;
 using VelveNix.Models.Configurations;
 using VelveNix.Common.Controls;
-using VelveNix.Logger;
 using VelveNix.Models;
 using CipherMode = System.Security.Cryptography.CipherMode;
 using PaddingMode = System.Security.Cryptography.PaddingMode;
@@ -94,6 +93,21 @@ namespace VelveNix.SecurityProtocolManager
 
             else
                 throw new VelveNixException("SCP-Mode is other than 55.");
+        }
+
+        public void TerminateSession()
+        {
+            throw new NotSupportedException();
+        }
+
+        public bool CloseSession()
+        {
+            throw new NotSupportedException();
+        }
+
+        public string UnWrappResponseData(string dataToBeUnWrapped)
+        {
+            throw new NotSupportedException();
         }
 
         public ApduResponse TransmitCommand(ApduCommand command,

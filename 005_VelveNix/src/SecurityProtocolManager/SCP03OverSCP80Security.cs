@@ -2,13 +2,11 @@ using GALVENIX.IO.SmartCard.Facades;
 using VelveNix.Common;
 using VelveNix.Enums;
 using VelveNix.Exceptions;
-using VelveNix.Logger;
 using VelveNix.Models.Configurations;
-using VelveNix.Resources;
 using System;
 using GALVENIX.IO.SmartCard.DataTypes;
-using VelveNix.Algorithms;
 using System.Security.Cryptography;
+using CipherMode = System.Security.Cryptography.CipherMode;
 using VelveNix.AlgoManager;
 using VelveNix.Loader;
 

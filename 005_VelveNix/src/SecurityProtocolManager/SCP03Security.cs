@@ -1,6 +1,7 @@
 using System;
 using GALVENIX.IO.SmartCard.DataTypes;
 using System.Security.Cryptography;
+using CipherMode = System.Security.Cryptography.CipherMode;
 using VelveNix.AlgoManager;
 using VelveNix.CommandsManager;
 using VelveNix.Enums;

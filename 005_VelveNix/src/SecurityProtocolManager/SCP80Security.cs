@@ -71,7 +71,7 @@ namespace VelveNix.SecurityProtocolManager
             return true;
         }
 
-        public ApduResponse TransmitCommand(ApduCommand command, bool isWrappingRequired)
+        public ApduResponse TransmitCommand(ApduCommand command, bool isWrappingRequired = false)
         {
             return TransmitCommand(command.ToString(), isWrappingRequired);
         }
@@ -200,7 +200,7 @@ namespace VelveNix.SecurityProtocolManager
             this.isDataCyphered = configuration.CipherMode == VelveNix.Enums.CipherMode.Ciphering ? true : false;
             this.macLenValue = configuration.MACLengthMode == MACLengthMode.FourBytes ? 4 : 8; // MAC Length
             this.crcByteValue = configuration.CRCMode == CRCMode.CRC16 ? 2 : 4;
-            this.isPorRequired = configuration.PORStatus == PORStatus.Enabled ? true : false;
+            this.isPorRequired = configuration.PORStatus != PORStatus.NoPOR ? true : false;
 
             if (configuration.PORSecurity.Equals(PORSecurity.Ciphering) ||
                 configuration.PORSecurity.Equals(PORSecurity.CryptographicChecksumWithCiphering) ||
@@ -423,14 +423,14 @@ namespace VelveNix.SecurityProtocolManager
                     {
                         switch (configuration.KIDAlgoMode)
                         {
-                            case KIDAlgoMode.TripleDES_CBC_2Keys:
-                            case KIDAlgoMode.TripleDES_CBC_3Keys:
+                            case KIDAlgoMode.TDESInOuterCBCMode2keys:
+                            case KIDAlgoMode.TDESInOuterCBCMode3keys:
                                 byteArrCryptographicRedundancy = TrippleDES.GetMAC(HexStringConverter.ToByteArray(configuration.KeyKID, HexStringConverter.HexSeparator.None), HexStringConverter.ToByteArray(dataToBeRedundant, HexStringConverter.HexSeparator.Space),
                             PaddingMode.Zeros, this.macLenValue);
                                 break;
-                            case KIDAlgoMode.AES_128:
-                            case KIDAlgoMode.AES_192:
-                            case KIDAlgoMode.AES_256:
+                            case KIDAlgoMode.AESInCMACMode128Bit:
+                            case KIDAlgoMode.AESInCMACMode192Bit:
+                            case KIDAlgoMode.AESInCMACMode256Bit:
                                 byteArrCryptographicRedundancy = AES.MacFrom_CMAC(configuration.KeyKID, dataToBeRedundant, this.macLenValue);
                                 break;
                         }
@@ -465,15 +465,15 @@ namespace VelveNix.SecurityProtocolManager
                 byte[] cipherBuffer = null;
                 switch (configuration.KICAlgoMode)
                 {
-                    case KICAlgoMode.TripleDES_CBC_2Keys:
-                    case KICAlgoMode.TripleDES_CBC_3Keys:
+                    case KICAlgoMode.TDESInOuterCBCMode2keys:
+                    case KICAlgoMode.TDESInOuterCBCMode3Keys:
                         initializationVector = new byte[8];
                         cipherBuffer = TrippleDES.Encrypt(HexStringConverter.ToByteArray(configuration.KeyKIC, HexStringConverter.HexSeparator.None), initializationVector,
                             HexStringConverter.ToByteArray(adjustedCipherData, HexStringConverter.HexSeparator.Space), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.Zeros);
                         break;
-                    case KICAlgoMode.AES_128:
-                    case KICAlgoMode.AES_192:
-                    case KICAlgoMode.AES_256:
+                    case KICAlgoMode.AESInCBCMode128Bit:
+                    case KICAlgoMode.AESInCBCMode192Bit:
+                    case KICAlgoMode.AESInCBCMode256Bit:
                         initializationVector = new byte[16];
                         cipherBuffer = AES.Encrypt(HexStringConverter.ToByteArray(configuration.KeyKIC, HexStringConverter.HexSeparator.None), initializationVector,
                             HexStringConverter.ToByteArray(adjustedCipherData, HexStringConverter.HexSeparator.None), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.Zeros);
@@ -581,15 +581,15 @@ namespace VelveNix.SecurityProtocolManager
 
                 switch (configuration.KICAlgoMode)
                 {
-                    case KICAlgoMode.TripleDES_CBC_2Keys:
-                    case KICAlgoMode.TripleDES_CBC_3Keys:
+                    case KICAlgoMode.TDESInOuterCBCMode2keys:
+                    case KICAlgoMode.TDESInOuterCBCMode3Keys:
                         initializationVector = new byte[8];
                         cipherBufferDec = TrippleDES.Decrypt(HexStringConverter.ToByteArray(configuration.KeyKIC, HexStringConverter.HexSeparator.None), initializationVector,
                             HexStringConverter.ToByteArray(strTemp, HexStringConverter.HexSeparator.Space), System.Security.Cryptography.CipherMode.CBC, System.Security.Cryptography.PaddingMode.Zeros);
                         break;
-                    case KICAlgoMode.AES_128:
-                    case KICAlgoMode.AES_192:
-                    case KICAlgoMode.AES_256:
+                    case KICAlgoMode.AESInCBCMode128Bit:
+                    case KICAlgoMode.AESInCBCMode192Bit:
+                    case KICAlgoMode.AESInCBCMode256Bit:
                         initializationVector = new byte[16];
                         cipherBufferDec = AES.Decrypt(HexStringConverter.ToByteArray(configuration.KeyKIC, HexStringConverter.HexSeparator.None), initializationVector,
                             HexStringConverter.ToByteArray(strTemp, HexStringConverter.HexSeparator.None),

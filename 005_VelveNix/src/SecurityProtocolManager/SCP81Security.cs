@@ -3,10 +3,8 @@ using GALVENIX.IO.SmartCard.Facades;
 using VelveNix.AlgoManager;
 using VelveNix.CommandsManager;
 using VelveNix.Common;
-using VelveNix.CommunicationManager;
 using VelveNix.Enums;
 using VelveNix.Exceptions;
-using VelveNix.Logging;
 using VelveNix.Models;
 using VelveNix.Models.Configurations;
 using VelveNix.SecurityProtocolManager.SCP81SupportedClasses;
@@ -269,6 +267,12 @@ namespace VelveNix.SecurityProtocolManager
         {
             try
             {
+                //When application Data is null
+                if (Constants.AppsDataForServer == null)
+                {
+                    return false;
+                }
+
                 Utility ObjUtility = new Utility();
                 var httpHeader = ObjUtility.GetHttpHeader("204 No Content", "", "", "");
                 httpHeader = ObjUtility.PrepareCommands(httpHeader, "Application Data");
@@ -449,7 +453,7 @@ namespace VelveNix.SecurityProtocolManager
                 }
                 if (response != null && response.ResponseData.Length > 2)
                 {
-                   var statusMessage= PORHelper.GetPorResponseStatusDescription(response.ResponseData.Substring(response.ResponseData.Length - 2).ToUpper());
+                   var statusMessage= CardManager.CardManager.GetPorResponseStatusDescription(response.ResponseData.Substring(response.ResponseData.Length - 2).ToUpper());
                     if (!string.IsNullOrEmpty(statusMessage))
                     {
                         throw new VelveNixException("Invalid response data.\nResponse Status Code is: " + statusMessage);

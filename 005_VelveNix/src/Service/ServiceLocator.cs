@@ -35,6 +35,15 @@ namespace VelveNix.Service
                 System.Windows.MessageBox.Show(owner, error, ProductName, MessageBoxButton.OK, MessageBoxImage.Error);
         }
 
+        /// <summary>
+        /// Shows the error with the exception's message under it, when there is one. Generic, so
+        /// that ShowError(text, null) still means the owner-window overload.
+        /// </summary>
+        public static void ShowError<TException>(string error, TException exception) where TException : Exception
+        {
+            ShowError(exception == null ? error : error + Environment.NewLine + exception.Message, (Window)null);
+        }
+
         public static void ShowWarning(string warning, Window owner = null)
         {
             if (owner == null)

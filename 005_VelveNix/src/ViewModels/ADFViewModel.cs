@@ -1,6 +1,5 @@
 using VelveNix.Common;
 using VelveNix.Enums;
-using VelveNix.Helper;
 using VelveNix.Models.Configurations;
 using VelveNix.Service;
 using VelveNix.ViewModel.Base;

@@ -49,9 +49,9 @@ namespace VelveNix.ViewModels
                 {
                     foreach (System.Reflection.Assembly assembly in System.AppDomain.CurrentDomain.GetAssemblies())
                     {
-                        // The first loaded assembly whose full name contains "TCALoader" supplies
+                        // The first loaded assembly whose full name contains "VelveNix" supplies
                         // the version; if none matches, ToolVersion stays empty.
-                        if (assembly.FullName.Contains("TCALoader"))
+                        if (assembly.FullName.Contains("VelveNix"))
                         {
                             Version ver = assembly.GetName().Version;
                             this.ToolVersion = ver.ToString();

@@ -5,7 +5,6 @@ using VelveNix.Service;
 using GALVENIX.IO.SmartCard;
 using GALVENIX.IO.SmartCard.ExceptionTypes;
 using Prism.Commands;
-using Prism.Events;
 using Prism.Mvvm;
 using System;
 using System.Collections;

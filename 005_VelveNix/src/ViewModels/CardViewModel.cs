@@ -1364,6 +1364,10 @@ namespace VelveNix.ViewModels
                                     this.IsEnableInstallForExtradite = false;
                                 }
                             }
+                            else
+                            {
+                                this.IsEnableInstallForExtradite = false;
+                            }
                         }
                         else
                         {

@@ -320,10 +320,8 @@ namespace VelveNix.ViewModels
             set
             {
                 SetProperty(ref m_JDKHome, value);
-                // The change notification and validation use the name "JDkHome", and the matching
-                // case in GetValidationError is spelled the same way. Change them together.
-                OnPropertyChanged("JDkHome");
-                GetValidationError("JDkHome");
+                OnPropertyChanged("JDKHome");
+                GetValidationError("JDKHome");
             }
         }
 
@@ -527,7 +525,7 @@ namespace VelveNix.ViewModels
                 builder.AppendLine("Please enter 7 bytes Service Centre Time Stamp.");
                 isValid = false;
             }
-            else if (string.IsNullOrEmpty(m_TP) || (((m_TP.Length < 2 * 2) && (m_TP.Length > 32 * 2)) || (m_TP.Replace(" ", string.Empty).Length % 2 != 0)))
+            else if (string.IsNullOrEmpty(m_TP) || (m_TP.Length < 2 * 3 - 1) || (m_TP.Length > 32 * 3 - 1) || (m_TP.Replace(" ", string.Empty).Length % 2 != 0))
             {
                 builder.AppendLine("Please enter 2-32 bytes TP.");
                 isValid = false;
@@ -564,7 +562,7 @@ namespace VelveNix.ViewModels
                         }
                     }
                     break;
-                case "JDkHome":
+                case "JDKHome":
                     if (string.IsNullOrEmpty(m_JDKHome))
                     {
                         error = "Enter JDK Home value";
@@ -606,7 +604,7 @@ namespace VelveNix.ViewModels
                     }
                     break;
                 case "TP":
-                    if (string.IsNullOrEmpty(m_TP) || (((m_TP.Length < 2 * 2) && (m_TP.Length > 32 * 2)) || (m_TP.Replace(" ", string.Empty).Length % 2 != 0)))
+                    if (string.IsNullOrEmpty(m_TP) || (m_TP.Length < 2 * 3 - 1) || (m_TP.Length > 32 * 3 - 1) || (m_TP.Replace(" ", string.Empty).Length % 2 != 0))
                     {
                         error = "TP must be of 2-32 bytes";
                     }

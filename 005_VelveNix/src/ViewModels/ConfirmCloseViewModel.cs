@@ -53,8 +53,7 @@ namespace VelveNix.ViewModels
 
         /// <summary>
         /// This is static so the caller can read the result after ShowDialog without a reference to
-        /// this instance. It is shared by every dialog and keeps its value until the next OK or
-        /// Cancel.
+        /// this instance. Each new dialog resets it, and OK or Cancel sets it.
         /// </summary>
         public static bool ConfirmClose;
 
@@ -75,6 +74,8 @@ namespace VelveNix.ViewModels
         public ConfirmCloseViewModel(ConfirmCloseView confirmCloseView)
         {
             this.confirmCloseView = confirmCloseView;
+            // A dialog closed by its window button counts as Cancel, not as the previous answer.
+            ConfirmClose = false;
         }
 
         /// <summary>

@@ -1,5 +1,4 @@
 using VelveNix.Common;
-using VelveNix.Contactless.Loader;
 using VelveNix.Contactless.ViewModels;
 using VelveNix.Contactless.Views;
 using VelveNix.Enums;

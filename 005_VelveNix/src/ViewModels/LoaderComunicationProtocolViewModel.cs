@@ -75,6 +75,9 @@ namespace VelveNix.ViewModels
                 {
                     var tempSelectedSCP80KeysetValue = SCP80KeySetList.Where(x => x.Name == SelectedSCP80Keyset.Name).AsEnumerable().FirstOrDefault();
                     SelectedIndexSCP80 = SCP80KeySetList.IndexOf(tempSelectedSCP80KeysetValue);
+                    // The list entry stands in for the saved copy, so the keyset combo box can show it.
+                    if (tempSelectedSCP80KeysetValue != null)
+                        SelectedSCP80Keyset = tempSelectedSCP80KeysetValue;
                 }
             }
 
@@ -84,6 +87,9 @@ namespace VelveNix.ViewModels
                 {
                     var tempSelectedSCP81KeysetValue = SCP81KeySetList.Where(x => x.Name == SelectedSCP81Keyset.Name).AsEnumerable().FirstOrDefault();
                     SelectedIndexSCP81 = SCP81KeySetList.IndexOf(tempSelectedSCP81KeysetValue);
+                    // The list entry stands in for the saved copy, so the keyset combo box can show it.
+                    if (tempSelectedSCP81KeysetValue != null)
+                        SelectedSCP81Keyset = tempSelectedSCP81KeysetValue;
                 }
             }
 
@@ -93,6 +99,9 @@ namespace VelveNix.ViewModels
                 {
                     var tempSelectedCATTPKeysetValue = CATTPKeySetList.Where(x => x.Name == SelectedCATTPKeyset.Name).AsEnumerable().FirstOrDefault();
                     SelectedIndexCATTP = CATTPKeySetList.IndexOf(tempSelectedCATTPKeysetValue);
+                    // The list entry stands in for the saved copy, so the keyset combo box can show it.
+                    if (tempSelectedCATTPKeysetValue != null)
+                        SelectedCATTPKeyset = tempSelectedCATTPKeysetValue;
                 }
             }
         }

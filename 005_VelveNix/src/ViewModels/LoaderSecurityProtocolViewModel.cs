@@ -114,12 +114,18 @@ namespace VelveNix.ViewModels
                 // selection.
                 SCP02 temp = this.SCP02KeySetList.AsEnumerable().Where(x => x.Name == SelectedSCP02Keyset.Name).FirstOrDefault();
                 SelectedIndexSCP02 = SCP02KeySetList.IndexOf(temp);
+                // The list entry stands in for the saved copy, so the keyset combo box can show it.
+                if (temp != null)
+                    SelectedSCP02Keyset = temp;
             }
 
             if (SelectedSCP03Keyset != null && SCP03KeySetList.Count > 0)
             {
                 SCP03 temp = this.SCP03KeySetList.AsEnumerable().Where(x => x.Name == SelectedSCP03Keyset.Name).FirstOrDefault();
                 SelectedIndexSCP03 = SCP03KeySetList.IndexOf(temp);
+                // The list entry stands in for the saved copy, so the keyset combo box can show it.
+                if (temp != null)
+                    SelectedSCP03Keyset = temp;
             }
 
             // This fixed challenge is applied on every load. Its setter also writes it back to the

@@ -2,29 +2,18 @@ using System;
 using System.Windows;
 using VelveNix.Loader;
 using VelveNix.Enums;
-using VelveNix.Views.DialogViews;
 using VelveNix.Views;
 using VelveNix.Common;
-using VelveNix.ViewModels.Dialog;
 using Microsoft.Win32;
 using VelveNix.ViewModel;
 using VelveNix.ViewModel.Base;
-using VelveNix.Utility;
 using System.Windows.Controls;
 using VelveNix.Exceptions;
 using System.Linq;
 using VelveNix.Models;
 using VelveNix.Models.Configurations;
-using VelveNix.Security;
 using System.Xml;
-using VelveNix.Models.ICCIDScripting;
-using VelveNix.Security.SCP03;
-using VelveNix.Security.SCP80;
-using VelveNix.Security.SCP81;
-using SmartCardIO;
 using Common = VelveNix.Common;
-using CommonModel = VelveNix.Common.Models;
-using VelveNix.Security.CryptoAlgorithms.ECC;
 namespace VelveNix.ViewModels
 {
     public partial class LoaderViewModel : BaseViewModel
@@ -37,6 +26,7 @@ namespace VelveNix.ViewModels
         private void DoImportScp80(object loaderItem, XmlNode node, LoaderItemCommunicationProtocol currentLoaderItem)
         {
             currentLoaderItem.SelectedProtocol = CommunicationProtocol.SCP80;
+            currentLoaderItem.Name = GetElementValue(node["Name"]);
             if (currentLoaderItem.Name.Contains("SCP80") && node["SelectedSCP80Keyset"] != null)
             {
                 // The keyset must exist before the shared setter runs, because that setter reads

@@ -9,27 +9,13 @@ using System.Windows.Input;
 using System.Diagnostics;
 
 using VelveNix.ViewModel.Base;
-using VelveNix.ViewModels.Logic.LoaderAreaUserControl;
 using VelveNix.Models.Configurations;
-using VelveNix.Models.Helpers;
 using VelveNix.Enums;
-using VelveNix.Models.GoodiesModule;
-using VelveNix.Models.Messages;
 using VelveNix.Common;
-using Prism.Events;
 using Prism.Commands;
-using VelveNix.Models.Profile;
-using SmartCardIO;
-using VelveNix.Communication;
-using VelveNix.Models.Responses;
-using VelveNix.Models.Responses.Events;
 using System.Collections.Concurrent;
-using VelveNix.Models.BIPNetwork;
 using System.Windows.Threading;
-using Prism.Regions;
 using VelveNix.Loader;
-using VelveNix.Communication.MobileDevice;
-using VelveNix.Encryption;
 using System.Reflection.Emit;
 
 namespace VelveNix.ViewModels
@@ -64,6 +50,7 @@ namespace VelveNix.ViewModels
             {
                 case "TRANSPORT_23040 SMS":
                     otaSec0348 = otaAppCfg.SelectSingleNode("SEC_0348");
+                    sec0348 = otaSec0348;
                     tr23040 = otaAppCfg.SelectSingleNode("TR_23040");
                     currentLoaderItem.Name = "SCP80";
                     currentLoaderItem.SelectedProtocol = CommunicationProtocol.SCP80;

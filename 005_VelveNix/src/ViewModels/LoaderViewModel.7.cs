@@ -21,9 +21,7 @@ using VelveNix.Models.Configurations;
 using System.Configuration;
 using VelveNix.SecurityProtocolManager.SCP81SupportedClasses;
 using VelveNix.Exceptions;
-using VelveNix.CommunicationProtocol;
 using VelveNix.SecurityProtocolManager;
-using SessionKeyGenerator;
 #endregion
 
 namespace VelveNix.ViewModels

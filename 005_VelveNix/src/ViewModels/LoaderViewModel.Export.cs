@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.Xml;
 
-using VelveNix.View;
 using VelveNix.ViewModel.Base;
 using VelveNix.Loader;
 using VelveNix.Enums;
@@ -359,6 +358,8 @@ namespace VelveNix.ViewModels
             textWriter.WriteElementString("ApplicationPrivileges", (subitem as LoaderItemApplet).ApplicationPrivileges);
             textWriter.WriteElementString("VolatileMemory", (subitem as LoaderItemApplet).VolatileMemory);
             textWriter.WriteElementString("NonVolatileMemory", (subitem as LoaderItemApplet).NonVolatileMemory);
+            textWriter.WriteElementString("VolatileReservedMemory", (subitem as LoaderItemApplet).VolatileReservedMemory);
+            textWriter.WriteElementString("NonVolatileReservedMemory", (subitem as LoaderItemApplet).NonVolatileReservedMemory);
             textWriter.WriteElementString("MakeSelectable", (subitem as LoaderItemApplet).MakeSelectable.ToString());
             // These flags are captured as "True"/"False" strings so the checks below can compare
             // them as text.

@@ -15,12 +15,9 @@ namespace VelveNix.ViewModels
     using System.Xml;
     using VelveNix.Common;
     using VelveNix.Enums;
-    using VelveNix.Language;
     using VelveNix.Loader;
     using VelveNix.Service;
     using VelveNix.ViewModel.Base;
-    using VelveNix.DataAccess;
-    using VelveNix.Convertors;
     using VelveNix.Views;
     using System.Security.Cryptography;
     using System.Security.Cryptography.X509Certificates;
@@ -44,12 +41,6 @@ namespace VelveNix.ViewModels
         private XmlNode ota_App_Cfg;
 
         private FrameworkElement _contentControlView;
-
-        /// <summary>
-        /// Gets or sets the content control view.
-        /// </summary>
-        /// <value>The content control view.</value>
-        public FrameworkElement ContentControlView { get; set; }
 
         /// <summary>
         /// Gets or sets the check consistency.

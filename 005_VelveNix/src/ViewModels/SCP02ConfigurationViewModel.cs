@@ -1,7 +1,6 @@
 using VelveNix.Common;
 using VelveNix.Common.Controls;
 using VelveNix.Enums;
-using VelveNix.Enums.Messages;
 using VelveNix.Exceptions;
 using VelveNix.Models.Configurations;
 using VelveNix.ViewModel;

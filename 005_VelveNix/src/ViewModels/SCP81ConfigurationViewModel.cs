@@ -1,19 +1,16 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using System.Text;
 using VelveNix.ViewModel;
 using VelveNix.ViewModel.Base;
-using VelveNix.ViewModel.Interface;
 using Prism.Commands;
 using VelveNix.Service;
 using System.Windows.Input;
 using VelveNix.Views;
 using VelveNix.Common;
 using VelveNix.Common.Controls;
-using VelveNix.Common.SCP80;
 using VelveNix.Exceptions;
 using VelveNix.Models.Configurations;
 using System.Windows.Forms;
@@ -534,10 +531,10 @@ namespace VelveNix.ViewModels
             if (TreeObject != null)
             {
                 mainWindowViewModel.ContentControlView = new LoaderView();
-                mainWindowViewModel.ContentControlView.DataContext = new VelveNix.ViewModel.LoaderViewModel(mainWindowViewModel, TreeObject);
+                mainWindowViewModel.ContentControlView.DataContext = new LoaderViewModel(mainWindowViewModel, TreeObject);
                 if (!string.IsNullOrEmpty(mainWindowViewModel.LoaderFileName))
                 {
-                    ((VelveNix.ViewModel.LoaderViewModel)mainWindowViewModel.ContentControlView.DataContext).FileName = mainWindowViewModel.LoaderFileName;
+                    ((LoaderViewModel)mainWindowViewModel.ContentControlView.DataContext).FileName = mainWindowViewModel.LoaderFileName;
                 }
             }
             // in case "Back" button is pressed in SCP81 configuration page..
@@ -545,9 +542,9 @@ namespace VelveNix.ViewModels
             {
                 // Any tag that is not an ExplorerViewModel makes this cast throw
                 // InvalidCastException.
-                string s = ((VelveNix.ViewModel.ExplorerViewModel)mainWindowViewModel.ContentControlView.Tag).ViewName.ToString();
-                VelveNix.ViewModel.ExplorerViewModel GObj =
-                                mainWindowViewModel.ContentControlView.Tag as VelveNix.ViewModel.ExplorerViewModel;
+                string s = ((ExplorerViewModel)mainWindowViewModel.ContentControlView.Tag).ViewName.ToString();
+                ExplorerViewModel GObj =
+                                mainWindowViewModel.ContentControlView.Tag as ExplorerViewModel;
                 if (s == "ExplorerView")
                 {
                     SCP81ConfigurationManager manager = new SCP81ConfigurationManager();
@@ -585,7 +582,7 @@ namespace VelveNix.ViewModels
                     VelveNix.Views.ConfirmCloseView confirmCloseView = new VelveNix.Views.ConfirmCloseView();
                     confirmCloseView.ShowDialog();
                     // If the user does not confirm, the current view stays open.
-                    if (VelveNix.ViewModel.ConfirmCloseViewModel.ConfirmClose)
+                    if (ConfirmCloseViewModel.ConfirmClose)
                     {
                         mainWindowViewModel.ContentControlView = new ConfigurationsView();
                         mainWindowViewModel.ContentControlView.DataContext = new ConfigurationsViewModel(mainWindowViewModel);

@@ -1,5 +1,6 @@
 using VelveNix.Service;
 using System;
+using System.ComponentModel;
 using System.Text.RegularExpressions;
 using System.Windows;
 using System.Windows.Controls;
@@ -136,7 +137,7 @@ namespace VelveNix.Views
             // Nothing here turns it back on.
             if (DRAddJarFIle.Items.Count >= 2)
             {
-                itemList.CommitNew();
+                ((IEditableCollectionView)itemList).CommitNew();
                 DRAddJarFIle.CanUserAddRows = false;
             }
         }

@@ -1,7 +1,6 @@
 #region Using Directives
 using VelveNix.ViewModels;
 using CoreBaseUtility.LogControl;
-using CoreBaseUtility.ViewBase;
 using System;
 using System.Collections.ObjectModel;
 using System.Windows;
@@ -28,7 +27,7 @@ namespace VelveNix.Views
             // The array is sized to the row count so it can be indexed by grid row number, the
             // same index that ExpandedOrCollapsed gets from Grid.GetRow.
             starHeight = new GridLength[mainGrid.RowDefinitions.Count];
-            starHeight[2] = mainGrid.RowDefinitions[2].Height;
+            starHeight[3] = mainGrid.RowDefinitions[3].Height;
             // Apply the expander's initial state once before subscribing, so the row height,
             // MinHeight and splitter visibility match IsExpanded from the start.
             ExpandedOrCollapsed(expander);
@@ -39,6 +38,34 @@ namespace VelveNix.Views
         #endregion
 
         #region Private Methods
+
+        /// <summary>
+        /// The view model's Loaded and Unloaded commands tie the main window's loader menus to
+        /// this tree while the view is shown.
+        /// </summary>
+        private void LoaderView_Loaded(object sender, RoutedEventArgs e)
+        {
+            LoaderViewModel loaderViewModel = this.DataContext as LoaderViewModel;
+            if (loaderViewModel != null)
+                ((ICommand)loaderViewModel.LoadedCommand).Execute(null);
+        }
+
+        private void LoaderView_Unloaded(object sender, RoutedEventArgs e)
+        {
+            LoaderViewModel loaderViewModel = this.DataContext as LoaderViewModel;
+            if (loaderViewModel != null)
+                ((ICommand)loaderViewModel.UnloadedCommand).Execute(null);
+        }
+
+        /// <summary>
+        /// TreeView.SelectedItem cannot be bound, so the selection reaches the view model here.
+        /// </summary>
+        private void mainTreeView_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            LoaderViewModel loaderViewModel = this.DataContext as LoaderViewModel;
+            if (loaderViewModel != null)
+                ((ICommand)loaderViewModel.SelectedItemChangedCommand).Execute(e.NewValue);
+        }
 
         /// <summary>
         /// A negative VerticalChange means the splitter moved up, so the log pane grows. For

@@ -10,7 +10,6 @@ namespace VelveNix.Common.Controls
     using System.Windows.Controls;
     using Common;
     using System.Security;
-    using VelveNix.Properties;
 
     public class SecureChannel80DialogViewModel : BaseViewModel
     {
@@ -71,7 +70,7 @@ namespace VelveNix.Common.Controls
         private CRCMode mCRCMode;
         private bool mCRCModeEnabled;
         private KeyLengthKICMode mKeyLengthKICMode;
-        private KeyLengthKICMode mKeyLengthKIDMode;
+        private KeyLengthKIDMode mKeyLengthKIDMode;
         private string mKeyKIC;
         private int mTxtKICLength;
         private string mKeyKID;
@@ -373,9 +372,7 @@ namespace VelveNix.Common.Controls
         public bool MACLengthModeEnabled
         {
             get { return mMACLengthModeEnabled; }
-            // The change notification uses the backing field name, so bindings to
-            // MACLengthModeEnabled are not notified by this setter.
-            set { if (value != mMACLengthModeEnabled) { mMACLengthModeEnabled = value; OnPropertyChanged("mMACLengthModeEnabled"); } }
+            set { if (value != mMACLengthModeEnabled) { mMACLengthModeEnabled = value; OnPropertyChanged("MACLengthModeEnabled"); } }
         }
 
         public string SPI
@@ -671,7 +668,7 @@ namespace VelveNix.Common.Controls
             }
         }
 
-        public KeyLengthKICMode KeyLengthKIDMode
+        public KeyLengthKIDMode KeyLengthKIDMode
         {
             get
             {
@@ -1161,7 +1158,7 @@ namespace VelveNix.Common.Controls
                 var byte1 = binaryValue.Substring(0, 2);
                 string byte2 = binaryValue.Substring(2, 2);
 
-                if (!string.IsNullOrEmpty(this.SPI) || this.SPI.Length < 5)
+                if (!string.IsNullOrEmpty(this.SPI) && this.SPI.Length >= 5)
                 {
                     string SPIByte2 = "";
                     SPIByte2 = this.SPI.Replace(" ", "");
@@ -1547,7 +1544,7 @@ namespace VelveNix.Common.Controls
             string SPIByte2 = "";
             string algoIndex = "";
             string algo = "";
-            if (!string.IsNullOrEmpty(this.SPI) || this.SPI.Length < 5)
+            if (!string.IsNullOrEmpty(this.SPI) && this.SPI.Length >= 5)
             {
                 SPIByte2 = this.SPI.Replace(" ", "");
                 SPIByte2 = HexStringConverter.HexStringToBinary(SPIByte2).ToString().PadLeft(16, '0');

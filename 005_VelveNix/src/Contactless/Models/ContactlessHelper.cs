@@ -207,7 +207,7 @@ namespace VelveNix.Contactless.Models
                     // A profile is silently skipped unless both enums are set and the name is a
                     // non-empty, even-length hex string. Incomplete rows therefore drop out
                     // instead of producing a broken length.
-                    if (tempitem.ContactlessProtocolParametersProfileType != ContactlessProtocolProfilesParams.None && tempitem.ContactlessProtocolProfileIdentifier != ContactlessProtocolProfileIdentifier.None && !string.IsNullOrEmpty(tempitem.ContactlessProtocolProfileIdentifierName) && tempitem.ContactlessProtocolProfileIdentifierName.Length % 2 == 0)
+                    if (tempitem.ContactlessProtocolParametersProfileType != ProtocolProfileType.None && tempitem.ContactlessProtocolProfileIdentifier != ProtocolProfileIdentifier.None && !string.IsNullOrEmpty(tempitem.ContactlessProtocolProfileIdentifierName) && tempitem.ContactlessProtocolProfileIdentifierName.Length % 2 == 0)
                     {
                         // The profile type enum value becomes the outer tag of this profile entry.
                         var temp9f69 = HexStringConverter.DecimalToHexString((int)tempitem.ContactlessProtocolParametersProfileType);
@@ -678,9 +678,7 @@ namespace VelveNix.Contactless.Models
             set
             {
                 m_TypeA = value;
-                // The notification name is "TypeA", not the property name IsTypeA. Bindings that
-                // listen for the property name are not signalled.
-                OnPropertyChanged("TypeA");
+                OnPropertyChanged("IsTypeA");
             }
         }
         public bool IsTypeB
@@ -689,8 +687,7 @@ namespace VelveNix.Contactless.Models
             set
             {
                 m_TypeB = value;
-                // The notification name is "TypeB", not the property name IsTypeB.
-                OnPropertyChanged("TypeB");
+                OnPropertyChanged("IsTypeB");
             }
         }
         public bool IsTypeF
@@ -699,8 +696,7 @@ namespace VelveNix.Contactless.Models
             set
             {
                 m_TypeF = value;
-                // The notification name is "TypeF", not the property name IsTypeF.
-                OnPropertyChanged("TypeF");
+                OnPropertyChanged("IsTypeF");
             }
         }
         #endregion

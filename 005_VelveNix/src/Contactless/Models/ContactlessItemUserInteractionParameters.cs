@@ -127,12 +127,10 @@ namespace VelveNix.Contactless.Models
         public string ApplicationImageTemplate
         {
             get { return m_ApplicationImageTemplate; }
-            // This setter raises its notice under the name ApplicationImage, not under its own
-            // property name.
             set
             {
                 m_ApplicationImageTemplate = value;
-                OnPropertyChanged("ApplicationImage");
+                OnPropertyChanged();
             }
         }
         

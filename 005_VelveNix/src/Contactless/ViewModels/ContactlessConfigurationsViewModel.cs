@@ -1580,7 +1580,8 @@ namespace VelveNix.Contactless.ViewModels
                     MoveLast(items, SelectedContactlessItem);
                     break;
             }
-            EnableDisableMenuItems();
+            // Rebuilding the editor of the moved entry recalculates its list in the new order.
+            DoSelectedItemChanged(SelectedContactlessItem);
         }
 
         /// <summary>
@@ -3227,6 +3228,12 @@ namespace VelveNix.Contactless.ViewModels
                     case ContactlessItemType.PolicyRestrictedApplications:
                         loaderAppletViewModel.Policy_Restricted_Application = ContactlessHelper.Calculate_Policy_Restricted_Applications(ContactlessItems);
                         break;
+                    case ContactlessItemType.ProtocolParametersForTypeA:
+                        loaderAppletViewModel.ProtocolParameterTypeA = string.Empty;
+                        break;
+                    case ContactlessItemType.ProtocolParametersForTypeB:
+                        loaderAppletViewModel.ProtocolParameterTypeB = string.Empty;
+                        break;
                 }
             }
         }
@@ -3239,7 +3246,7 @@ namespace VelveNix.Contactless.ViewModels
         {
             if (sourceItems != null && item != null)
             {
-                sourceItems.Remove(item);
+                DeleteContactlessItem(sourceItems, item);
                 m_CopiedContactlessItem = item;
             }
         }

@@ -105,7 +105,7 @@ namespace VelveNix.Contactless.ViewModels
             set
             {
                 m_TypeA = value;
-                OnPropertyChanged("TypeA");
+                OnPropertyChanged("IsTypeA");
                 CalculateContactlessProtocolParameters();
             }
         }
@@ -119,7 +119,7 @@ namespace VelveNix.Contactless.ViewModels
             set
             {
                 m_TypeB = value;
-                OnPropertyChanged("TypeB");
+                OnPropertyChanged("IsTypeB");
                 CalculateContactlessProtocolParameters();
             }
         }
@@ -133,7 +133,7 @@ namespace VelveNix.Contactless.ViewModels
             set
             {
                 m_TypeF = value;
-                OnPropertyChanged("TypeF");
+                OnPropertyChanged("IsTypeF");
                 CalculateContactlessProtocolParameters();
             }
         }
@@ -364,7 +364,7 @@ namespace VelveNix.Contactless.ViewModels
                
            // The recognition tag is built only with a chosen identifier and a non-empty parameter
            // of whole bytes; otherwise it is empty and validation reports why.
-           if (AlgorithmIdentifier!=AlgoIdentifier.Default && !string.IsNullOrEmpty(m_AlgorithmParameter) && m_AlgorithmParameter.Length % 2 == 0)
+           if (AlgorithmIdentifier!=AlgoIdentifier.None && !string.IsNullOrEmpty(m_AlgorithmParameter) && m_AlgorithmParameter.Length % 2 == 0)
            {
                string RecognitionAlgorithmTagNumber = "83";
                string TagLength = "";
@@ -435,14 +435,14 @@ namespace VelveNix.Contactless.ViewModels
                 case "AlgorithmIdentifier":
                     if (!string.IsNullOrEmpty(m_AlgorithmParameter) && m_AlgorithmParameter.Length % 2 == 0)
                     {
-                        if (AlgorithmIdentifier == AlgoIdentifier.Default)
+                        if (AlgorithmIdentifier == AlgoIdentifier.None)
                         {
                             validationerror = "Algorithm Identifier is required";
                         }
                     }
                     break;
                 case "AlgorithmParameter":
-                    if (AlgorithmIdentifier != AlgoIdentifier.Default && string.IsNullOrEmpty(m_AlgorithmParameter))
+                    if (AlgorithmIdentifier != AlgoIdentifier.None && string.IsNullOrEmpty(m_AlgorithmParameter))
                         validationerror = "Algorithm Parameter is required";
                     else if (!string.IsNullOrEmpty(m_AlgorithmParameter) && m_AlgorithmParameter.Length % 2 != 0)
                         validationerror = "Algorithm Parameter should be in byte format";

@@ -106,22 +106,22 @@ namespace VelveNix.Contactless.ViewModels
                 // (four hex characters).
                 case "ContactlessProtocolParametersProfileType":
                     if (((!string.IsNullOrEmpty(m_ContactlessProtocolProfileIdentifierName) && m_ContactlessProtocolProfileIdentifierName.Length == 4) ||
-                        m_ContactlessProtocolProfileIdentifier != ProtocolProfileIdentifier.Default) && m_ContactlessProtocolParametersProfileType == ProtocolProfileType.Default)
+                        m_ContactlessProtocolProfileIdentifier != ProtocolProfileIdentifier.None) && m_ContactlessProtocolParametersProfileType == ProtocolProfileType.None)
                     {
                         validationerror = "Contactless Protocol Parameters Profile Type is required";
                     }
                     break;
                 case "ContactlessProtocolProfileIdentifier":
                     if (((!string.IsNullOrEmpty(m_ContactlessProtocolProfileIdentifierName) && m_ContactlessProtocolProfileIdentifierName.Length == 4) ||
-                        m_ContactlessProtocolParametersProfileType != ProtocolProfileType.Default) && m_ContactlessProtocolProfileIdentifier == ProtocolProfileIdentifier.Default)
+                        m_ContactlessProtocolParametersProfileType != ProtocolProfileType.None) && m_ContactlessProtocolProfileIdentifier == ProtocolProfileIdentifier.None)
                     {
                         validationerror = "Contactless Protocol Profile Identifier is required";
                     }
                     break;
                 // With a type or identifier chosen the name is only required to be present; its
-                // 2-byte length is checked only when both are Default.
+                // 2-byte length is checked only when both are None.
                 case "ContactlessProtocolProfileIdentifierName":
-                    if (m_ContactlessProtocolParametersProfileType != ProtocolProfileType.Default || m_ContactlessProtocolProfileIdentifier != ProtocolProfileIdentifier.Default)
+                    if (m_ContactlessProtocolParametersProfileType != ProtocolProfileType.None || m_ContactlessProtocolProfileIdentifier != ProtocolProfileIdentifier.None)
                     {
                         if (string.IsNullOrEmpty(m_ContactlessProtocolProfileIdentifierName))
                         {

@@ -38,7 +38,6 @@ namespace VelveNix.Contactless.ViewModels
             set
             {
                 SetProperty(ref m_Group_Authorization_AID, HexStringConverter.VerifyHex(value), "Group_Authorization_AID");
-                OnPropertyChanged("ReaderModeProtocolDataTypeA");
                 OnPropertyChanged("Group_Authorization_AID");
                 AppletViewModel.Group_Authorization_List = ContactlessHelper.Calculate_Group_Authorization_List(m_ContactlessItems);
             }

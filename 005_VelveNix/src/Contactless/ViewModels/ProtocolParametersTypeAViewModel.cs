@@ -1,11 +1,6 @@
 using System;
 using System.Windows.Controls;
 using VelveNix.Common;
-using VelveNix.Common.ATR;
-using VelveNix.Common.DataCollector;
-using VelveNix.Common.EF;
-using VelveNix.Common.IO;
-using VelveNix.Common.TCP;
 using VelveNix.Contactless.Models;
 using VelveNix.Enums;
 using VelveNix.ViewModel.Base;

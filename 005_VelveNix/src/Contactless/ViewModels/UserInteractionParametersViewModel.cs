@@ -76,7 +76,7 @@ namespace VelveNix.Contactless.ViewModels
             // has no effect until ApplicationImage is valid.
             ImageEncodingFormat = contactlessItemUserInteractionParameters.ImageEncodingFormat;
 
-            // This must come before DisplayMessageContent. Setting NoDisplayMessage clears the
+            // This must come before DisplayMessageContent. Setting None clears the
             // content, which would wipe a stored message assigned earlier.
             DisplayMessage = contactlessItemUserInteractionParameters.DisplayMessage;
             DisplayMessageContent = contactlessItemUserInteractionParameters.DisplayMessageContent;
@@ -202,16 +202,16 @@ namespace VelveNix.Contactless.ViewModels
             {
                 m_DisplayMessage = value;
                 OnPropertyChanged("DisplayMessage");
-                // Any real message type enables the content field. NoDisplayMessage clears it, so
+                // Any real message type enables the content field. None clears it, so
                 // a hidden message can never reach the output.
-                if (m_DisplayMessage != DisplayMessageType.NoDisplayMessage)
+                if (m_DisplayMessage != DisplayMessageType.None)
                 {
                     IsDisplayMessageContentEnabled = true;
                 }
                 else
                 {
                     // The message type is already stored at this point, so the recalculation this
-                    // setter triggers sees NoDisplayMessage and leaves out the "5F45" object.
+                    // setter triggers sees None and leaves out the "5F45" object.
                     DisplayMessageContent = string.Empty;
                     IsDisplayMessageContentEnabled = false;
                 }
@@ -422,7 +422,7 @@ namespace VelveNix.Contactless.ViewModels
             String DisplayMessageInDO = "";
             // Null content is left out here, but empty content still produces an object. Its value
             // is then just the message-type byte.
-            if (m_DisplayMessage != DisplayMessageType.NoDisplayMessage && m_DisplayMessageContent != null && m_DisplayMessageContent.Length % 2 == 0)
+            if (m_DisplayMessage != DisplayMessageType.None && m_DisplayMessageContent != null && m_DisplayMessageContent.Length % 2 == 0)
             {         
                 // The value starts with the numeric DisplayMessageType converted to hex, followed
                 // by the content bytes.
@@ -531,11 +531,11 @@ namespace VelveNix.Contactless.ViewModels
                         error = ("Image Encoding Format should be in byte format");
                     break;
                 case "DisplayMessageContent":
-                    // Content is required only when a message type other than NoDisplayMessage is
+                    // Content is required only when a message type other than None is
                     // selected.
-                    if (DisplayMessage != DisplayMessageType.NoDisplayMessage && string.IsNullOrEmpty(m_DisplayMessageContent))
+                    if (DisplayMessage != DisplayMessageType.None && string.IsNullOrEmpty(m_DisplayMessageContent))
                         error = ("Display Message Content is required");
-                    else if (DisplayMessage != DisplayMessageType.NoDisplayMessage && m_DisplayMessageContent.Length % 2 != 0)
+                    else if (DisplayMessage != DisplayMessageType.None && m_DisplayMessageContent.Length % 2 != 0)
                         error = ("Display Message Contant should be in byte format");
                     break;
                 case "HeadApplication":

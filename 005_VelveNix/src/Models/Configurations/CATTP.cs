@@ -1,11 +1,9 @@
 using System;
 using VelveNix.Enums;
 using VelveNix.Common;
-using VelveNix.Common.Response;
 using CoreBaseUtility;
 using System.ComponentModel;
 using VelveNix.Common.Controls;
-using VelveNix.Utilities.Conversion;
 using System.Windows;
  
 namespace VelveNix.Models.Configurations

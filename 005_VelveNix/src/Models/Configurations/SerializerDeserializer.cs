@@ -248,6 +248,8 @@ namespace VelveNix.Models.Configurations
         }
         private Stream CreateFileStream(string fileName)
         {
+            // The keyset folder under the local application data is made on the first save.
+            Directory.CreateDirectory(Path.GetDirectoryName(fileName));
             return (new CryptoStream(new FileStream(fileName, FileMode.Create, FileAccess.Write), tplDES.CreateEncryptor(), CryptoStreamMode.Write));
         }
     }
