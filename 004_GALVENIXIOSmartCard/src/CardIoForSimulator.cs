@@ -217,22 +217,22 @@ namespace GALVENIX.IO.SmartCard
                         uint currentState = readerState[0].CurrentState;
                         // The first successful poll only captures the baseline state, so a card
                         // already present at startup raises no CardInserted event.
-                        if ((eventState & (int)CardDetectionStates.SCARD_STATE_CHANGED) == (int)CardDetectionStates.SCARD_STATE_CHANGED && !firstCall)
+                        if ((eventState & (int)CardReaderStates.Changed) == (int)CardReaderStates.Changed && !firstCall)
                         {
-                            if ((eventState & (uint)CardDetectionStates.SCARD_STATE_EMPTY) == (uint)CardDetectionStates.SCARD_STATE_EMPTY)
+                            if ((eventState & (uint)CardReaderStates.Empty) == (uint)CardReaderStates.Empty)
                             {
                                 InvokeCardRemoved(new EventArgs());
                             }
                             // Raise insertion only when the present bit has actually flipped, not
                             // on every change while a card sits in the reader.
-                            if ((eventState & (uint)CardDetectionStates.SCARD_STATE_PRESENT) == (uint)CardDetectionStates.SCARD_STATE_PRESENT
-                                && ((eventState & (uint)CardDetectionStates.SCARD_STATE_PRESENT) != (currentState & (uint)CardDetectionStates.SCARD_STATE_PRESENT)))
+                            if ((eventState & (uint)CardReaderStates.Present) == (uint)CardReaderStates.Present
+                                && ((eventState & (uint)CardReaderStates.Present) != (currentState & (uint)CardReaderStates.Present)))
                             {
                                 InvokeCardInserted(new EventArgs());
                             }
                             // An in-use reader is reported as an insertion too, so CardInserted
                             // can fire twice for one change.
-                            if ((eventState & (uint)CardDetectionStates.SCARD_STATE_INUSE) == (uint)CardDetectionStates.SCARD_STATE_INUSE)
+                            if ((eventState & (uint)CardReaderStates.Inuse) == (uint)CardReaderStates.Inuse)
                                 InvokeCardInserted(new EventArgs());
                         }
                         // Feed the observed state back in, so the next call blocks until something

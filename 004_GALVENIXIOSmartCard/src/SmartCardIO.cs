@@ -481,7 +481,7 @@ namespace GALVENIX.IO.SmartCard
             var responseApduLength = 258u;
             var txApdu = apduCommand.Serialize();
             var scardPci = IntPtr.Zero;
-            switch (this.CardProtocol)
+            switch ((Protocols)this.activeProtocol)
             {
                 case Protocols.T0:
                     scardPci = SCARD_PCI_T0;

@@ -16,6 +16,7 @@ namespace Example
             Console.WriteLine("AES-128 decrypt: " + AESEncryptionDecryption.DecryptString(cipher, "000102030405060708090A0B0C0D0E0F"));
             ShowTls();
             ShowServiceTag();
+            ShowSmartCard();
         }
     }
 }

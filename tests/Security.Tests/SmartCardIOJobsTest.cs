@@ -1,0 +1,131 @@
+namespace Security.Tests
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Linq;
+    using GALVENIX.IO.SmartCard;
+    using GALVENIX.IO.SmartCard.DataTypes;
+    using GALVENIX.IO.SmartCard.EnumTypes;
+    using GALVENIX.IO.SmartCard.ExceptionTypes;
+    using NUnit.Framework;
+
+    /// <summary>
+    /// The jobs of the smart-card library, run against the stand-in reader of stubs/winscard: one reader
+    /// "Virtual Reader 0" holding a loopback card with the ATR 3B80800101.
+    /// </summary>
+    [TestFixture]
+    public class SmartCardIOJobsTest
+    {
+        private const string Reader = "Virtual Reader 0";
+
+        private static readonly byte[] CardAtr = { 0x3B, 0x80, 0x80, 0x01, 0x01 };
+
+        [Test]
+        public void ListsTheReadersWithTheirCardAtr()
+        {
+            CollectionAssert.Contains(SmartCardIO.GetReaderList(), Reader);
+            var atr = SmartCardIO.GetCardReadersAndCardATR()[Reader];
+            Assert.AreEqual(CardAtr.Length, atr.Value);
+            CollectionAssert.AreEqual(CardAtr, atr.Key.Take(CardAtr.Length));
+            CollectionAssert.AreEqual(new[] { Reader }, SmartCardIO.GetCardReaderNamefromATR(new byte[] { 0x3B, 0x80 }));
+            CollectionAssert.IsEmpty(SmartCardIO.GetCardReaderNamefromATR(new byte[] { 0x3B, 0x9F }));
+        }
+
+        [Test]
+        public void SendsAnApduAndReceivesTheLoopbackResponseWithBothEvents()
+        {
+            // Protocols.Auto is what the program asks for; the card then runs T=1.
+            using (var cardIo = new SmartCardIO(Reader, Protocols.Auto))
+            {
+                var sent = new List<ApduCommand>();
+                var received = new List<ApduResponse>();
+                cardIo.ApduCommandSent += (sender, e) => sent.Add(e.Argument);
+                cardIo.ApduResponseReceived += (sender, e) => received.Add(e.Argument);
+                cardIo.ConnectCard();
+
+                var command = new ApduCommand("00A4040007A0000000871002");
+                var response = cardIo.SendApdu(command);
+
+                Assert.AreEqual("A00000008710029000", response.ToString());
+                CollectionAssert.AreEqual(new[] { command }, sent);
+                CollectionAssert.AreEqual(new[] { response }, received);
+                Assert.AreEqual("9000", cardIo.SendApdu(new ApduCommand("0084000008")).ToString());
+            }
+        }
+
+        [Test]
+        public void ConnectsResetsAndDisconnectsWithTheCardEvents()
+        {
+            using (var cardIo = new SmartCardIO(Reader, Protocols.T0))
+            {
+                var events = new List<string>();
+                cardIo.CardConnected += (sender, e) => events.Add("connected " + e.Argument);
+                cardIo.CardReconnected += (sender, e) => events.Add("reconnected " + e.Argument);
+                cardIo.CardDisconnected += (sender, e) => events.Add("disconnected");
+
+                cardIo.ConnectCard();
+                CollectionAssert.AreEqual(CardAtr, cardIo.WarmReset());
+                CollectionAssert.AreEqual(CardAtr, cardIo.ColdReset());
+                cardIo.DisconnectCard();
+
+                CollectionAssert.AreEqual(
+                    new[] { "connected 3B80800101", "reconnected 3B80800101", "disconnected", "connected 3B80800101", "disconnected" },
+                    events);
+                Assert.Throws<SmartcardException>(() => cardIo.GetCardStatus());
+            }
+        }
+
+        [Test]
+        public void ReadsTheAtrCardStatusAndReaderStatus()
+        {
+            using (var cardIo = new SmartCardIO(Reader, Protocols.T0))
+            {
+                bool isCardSeated, isCardConnected;
+                cardIo.GetReaderStatus(out isCardSeated, out isCardConnected);
+                Assert.IsTrue(isCardSeated);
+                Assert.IsFalse(isCardConnected);
+
+                cardIo.ConnectCard();
+                cardIo.GetReaderStatus(out isCardSeated, out isCardConnected);
+
+                Assert.IsTrue(isCardConnected);
+                CollectionAssert.AreEqual(CardAtr, cardIo.GetAtr());
+                Assert.AreEqual(CardStatus.Specific, cardIo.GetCardStatus());
+            }
+        }
+
+        [Test]
+        public void ReportsReaderErrorsWithTheirCodeAndText()
+        {
+            using (var cardIo = new SmartCardIO(Reader, Protocols.T0))
+            {
+                var ex = Assert.Throws<SmartcardException>(() => cardIo.SendApdu(new ApduCommand("0084000008")));
+                Assert.AreEqual("The supplied handle was invalid.", ex.Message);
+                Assert.AreEqual((long)unchecked((int)0x80100003), ex.ErrorCode);
+            }
+
+            // Not disposed: Dispose asks for the reader's status, which fails the same way.
+            var unknownReader = new SmartCardIO("Unknown Reader", Protocols.T0);
+            var unknown = Assert.Throws<SmartcardException>(() => unknownReader.ConnectCard());
+            Assert.AreEqual("The specified reader name is not recognized.", unknown.Message);
+        }
+
+        [Test]
+        public void ApduCommandReadsHexAndHeaderAndRejectsShortOrNonHexInput()
+        {
+            var command = new ApduCommand("80e60200" + "03" + "a1b2c3");
+            Assert.AreEqual("80E6020003A1B2C3", command.ToString());
+            Assert.AreEqual(0xE6, command.Ins);
+            Assert.AreEqual(0x03, command.P3);
+            CollectionAssert.AreEqual(
+                new byte[] { 0x80, 0xC2, 0x00, 0x01, 0x02, 0xD0, 0x0D },
+                new ApduCommand(0x80, 0xC2, 0x00, 0x01, 0x02, new byte[] { 0xD0, 0x0D }).Serialize());
+
+            foreach (var wrong in new[] { "80E602", "80E60200GG", "80E6020" })
+            {
+                var ex = Assert.Throws<ArgumentException>(() => new ApduCommand(wrong));
+                Assert.AreEqual("Apdu must contain five bytes and in Hex format.", ex.Message);
+            }
+        }
+    }
+}
