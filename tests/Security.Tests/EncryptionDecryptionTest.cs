@@ -56,6 +56,9 @@ namespace Security.Tests
             Assert.AreNotEqual(File.ReadAllBytes(plain), File.ReadAllBytes(encrypted));
             files.DecryptFile(encrypted, decrypted);
             Assert.AreEqual("keyset file contents", File.ReadAllText(decrypted));
+            File.Delete(plain);
+            File.Delete(encrypted);
+            File.Delete(decrypted);
         }
     }
 }
