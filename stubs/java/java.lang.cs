@@ -105,11 +105,6 @@ namespace java.lang
         {
             return text.ToString();
         }
-
-        public override string ToString()
-        {
-            return toString();
-        }
     }
 
     /// <summary>
@@ -127,11 +122,6 @@ namespace java.lang
         public static Byte valueOf(byte b)
         {
             return new Byte(b);
-        }
-
-        public override string ToString()
-        {
-            return ((sbyte)Value).ToString(CultureInfo.InvariantCulture);
         }
     }
 

@@ -1,5 +1,5 @@
-// Stand-in for the java.security types that the IKVM-converted 003_TLS calls: MessageDigest (MD5, SHA-1, SHA-256,
-// SHA-384 from System.Security.Cryptography), the Key interface and the two checked exceptions it catches.
+// Stand-in for the java.security types that the IKVM-converted 003_TLS calls: MessageDigest (MD5, SHA-1, SHA-256
+// from System.Security.Cryptography), the Key interface and the two checked exceptions it catches.
 using System;
 using System.Security.Cryptography;
 
@@ -18,7 +18,7 @@ namespace java.security
         }
 
         /// <summary>
-        /// The digest named MD5, SHA-1, SHA-256 or SHA-384 (any case); other names throw
+        /// The digest named MD5, SHA-1 or SHA-256 (any case); other names throw
         /// <see cref="NoSuchAlgorithmException"/>.
         /// </summary>
         public static MessageDigest getInstance(string algorithm)
@@ -31,8 +31,6 @@ namespace java.security
                     return new MessageDigest(SHA1.Create());
                 case "SHA-256":
                     return new MessageDigest(SHA256.Create());
-                case "SHA-384":
-                    return new MessageDigest(SHA384.Create());
                 default:
                     throw new NoSuchAlgorithmException(algorithm + " MessageDigest not available");
             }

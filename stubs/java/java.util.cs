@@ -7,10 +7,9 @@ using System.Text;
 namespace java.util
 {
     /// <summary>
-    /// Java's Formatter for the specifiers 003 uses: %[flags][width]conversion with the flags '-' (left-justify)
-    /// and '0' (zero-pad), the conversions s (text, "null" for null), x (hex of a Byte, int, long or BigInteger:
-    /// negative Byte/int/long as their two's complement, a negative BigInteger with a minus sign), their upper-case
-    /// forms S and X, %% and %n.
+    /// Java's Formatter for the specifiers 003 uses: %[0][width]conversion with the flag '0' (zero-pad), the
+    /// conversions s (text, "null" for null) and x (hex of a Byte as its unsigned two's complement, or of a
+    /// BigInteger).
     /// </summary>
     public sealed class Formatter
     {
@@ -28,12 +27,7 @@ namespace java.util
                 }
 
                 int start = i++;
-                bool left = false, zero = false;
-                for (; i < format.Length && (format[i] == '-' || format[i] == '0'); i++)
-                {
-                    left |= format[i] == '-';
-                    zero |= format[i] == '0';
-                }
+                bool zero = i < format.Length && format[i] == '0';
 
                 int width = 0;
                 for (; i < format.Length && char.IsDigit(format[i]); i++)
@@ -48,14 +42,8 @@ namespace java.util
 
                 char conversion = format[i];
                 string value;
-                switch (char.ToLowerInvariant(conversion))
+                switch (conversion)
                 {
-                    case '%':
-                        value = "%";
-                        break;
-                    case 'n':
-                        value = Environment.NewLine;
-                        break;
                     case 's':
                         value = java.lang.String.valueOf(Argument(args, next++, format, start, i));
                         break;
@@ -66,15 +54,9 @@ namespace java.util
                         throw new FormatException("Unknown format conversion: '" + conversion + "'");
                 }
 
-                if (char.IsUpper(conversion))
-                {
-                    value = value.ToUpperInvariant();
-                }
-
                 if (value.Length < width)
                 {
-                    string pad = new string(zero && !left ? '0' : ' ', width - value.Length);
-                    value = left ? value + pad : zero && value.StartsWith("-") ? "-" + pad + value.Substring(1) : pad + value;
+                    value = new string(zero ? '0' : ' ', width - value.Length) + value;
                 }
 
                 text.Append(value);
@@ -86,11 +68,6 @@ namespace java.util
         public string toString()
         {
             return text.ToString();
-        }
-
-        public override string ToString()
-        {
-            return toString();
         }
 
         private static object Argument(object[] args, int index, string format, int start, int end)
@@ -111,10 +88,6 @@ namespace java.util
                     return "null";
                 case java.lang.Byte b:
                     return b.Value.ToString("x", CultureInfo.InvariantCulture);
-                case int i:
-                    return ((uint)i).ToString("x", CultureInfo.InvariantCulture);
-                case long l:
-                    return ((ulong)l).ToString("x", CultureInfo.InvariantCulture);
                 case java.math.BigInteger big:
                     return big.ToHex();
                 default:

@@ -1,5 +1,5 @@
-// Stand-in for the javax.crypto types that the IKVM-converted 003_TLS calls: Mac (HmacMD5, HmacSHA1, HmacSHA256,
-// HmacSHA384 from System.Security.Cryptography) and SecretKeySpec.
+// Stand-in for the javax.crypto types that the IKVM-converted 003_TLS calls: Mac (HmacMD5, HmacSHA1, HmacSHA256
+// from System.Security.Cryptography) and SecretKeySpec.
 using System;
 using System.IO;
 using System.Security.Cryptography;
@@ -23,7 +23,7 @@ namespace javax.crypto
         }
 
         /// <summary>
-        /// The Mac named HmacMD5, HmacSHA1, HmacSHA256 or HmacSHA384 (any case); other names throw
+        /// The Mac named HmacMD5, HmacSHA1 or HmacSHA256 (any case); other names throw
         /// <see cref="NoSuchAlgorithmException"/>.
         /// </summary>
         public static Mac getInstance(string algorithm)
@@ -36,8 +36,6 @@ namespace javax.crypto
                     return new Mac(key => new HMACSHA1(key));
                 case "HMACSHA256":
                     return new Mac(key => new HMACSHA256(key));
-                case "HMACSHA384":
-                    return new Mac(key => new HMACSHA384(key));
                 default:
                     throw new NoSuchAlgorithmException("Algorithm " + algorithm + " not available");
             }

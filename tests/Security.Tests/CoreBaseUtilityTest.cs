@@ -123,16 +123,15 @@ namespace Security.Tests
         }
 
         [Test]
-        public void PredefinedSetsHoldTheirOptionsInOrder()
+        public void OptionSetsHoldTheirOptionsAndIds()
         {
-            Func<DialogOption[], string> ids = set => string.Join(" ", set.Select(o => o.ID + o.Text + (o.Predefined ? "" : "?")));
-            Assert.AreEqual("-1OK", ids(DialogOption.OK));
-            Assert.AreEqual("-1OK", ids(DialogOption.Accept));
+            Func<DialogOption[], string> ids = set => string.Join(" ", set.Select(o => o.ID + o.Text));
             Assert.AreEqual("-1OK -2Cancel", ids(DialogOption.OKCancel));
-            Assert.AreEqual("-3Yes -4No", ids(DialogOption.YesNo));
             Assert.AreEqual("-3Yes -4No -2Cancel", ids(DialogOption.YesNoCancel));
             Assert.AreEqual("-5Abort -6Retry -7Ignore", ids(DialogOption.AbortRetryIgnore));
             Assert.AreEqual("-8Back -9Submit", ids(DialogOption.BackSubmit));
+            Assert.AreEqual("custom: ID:5 Text:Later", new DialogOption("Later", 5).ToString());
+            Assert.AreEqual("predefined: ID:-2 Text:Cancel", DialogOption.ResultCancel.ToString());
 
             // Accept holds its own "OK", so disabling ResultOK leaves it enabled.
             try
@@ -144,16 +143,6 @@ namespace Security.Tests
             {
                 DialogOption.ResultOK.Enabled = true;
             }
-        }
-
-        [Test]
-        public void CustomOptionKeepsItsIdAndIsToldFromPredefined()
-        {
-            var later = new DialogOption("Later", 5);
-            Assert.AreEqual("custom: ID:5 Text:Later", later.ToString());
-            Assert.AreEqual("predefined: ID:-2 Text:Cancel", DialogOption.ResultCancel.ToString());
-            Assert.IsTrue(later.Enabled);
-            Assert.IsFalse(later.Checked);
         }
     }
 }

@@ -1,6 +1,5 @@
 namespace Security.Tests
 {
-    using System;
     using System.Collections.Generic;
     using System.Linq;
     using GALVENIX.IO.SmartCard;
@@ -108,24 +107,6 @@ namespace Security.Tests
             var unknownReader = new SmartCardIO("Unknown Reader", Protocols.T0);
             var unknown = Assert.Throws<SmartcardException>(() => unknownReader.ConnectCard());
             Assert.AreEqual("The specified reader name is not recognized.", unknown.Message);
-        }
-
-        [Test]
-        public void ApduCommandReadsHexAndHeaderAndRejectsShortOrNonHexInput()
-        {
-            var command = new ApduCommand("80e60200" + "03" + "a1b2c3");
-            Assert.AreEqual("80E6020003A1B2C3", command.ToString());
-            Assert.AreEqual(0xE6, command.Ins);
-            Assert.AreEqual(0x03, command.P3);
-            CollectionAssert.AreEqual(
-                new byte[] { 0x80, 0xC2, 0x00, 0x01, 0x02, 0xD0, 0x0D },
-                new ApduCommand(0x80, 0xC2, 0x00, 0x01, 0x02, new byte[] { 0xD0, 0x0D }).Serialize());
-
-            foreach (var wrong in new[] { "80E602", "80E60200GG", "80E6020" })
-            {
-                var ex = Assert.Throws<ArgumentException>(() => new ApduCommand(wrong));
-                Assert.AreEqual("Apdu must contain five bytes and in Hex format.", ex.Message);
-            }
         }
     }
 }

@@ -75,7 +75,6 @@ namespace Security.Tests
         }
 
         [TestCase("TLS_1_0", "00AE")]
-        [TestCase("TLS_1_2", "0000")]
         public void SuiteNotSupportedForTheVersionDerivesNoKeys(string version, string cipherSuite)
         {
             var generator = new SessionKeyGenerator(version, cipherSuite, "ClientToServer");

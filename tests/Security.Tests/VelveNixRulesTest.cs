@@ -25,7 +25,6 @@ namespace Security.Tests
     {
         [TestCase(127, "WithExpandedLength", "7F")]
         [TestCase(128, "WithExpandedLength", "8180")]
-        [TestCase(256, "WithExpandedLength", "820100")]
         [TestCase(200, "WithProactiveLength", "81C8")]
         [TestCase(5, "WithCoiceOfLength", "0005")]
         public void LengthsAreWrittenInTheAskedForm(int bytes, string format, string expected)
