@@ -198,6 +198,50 @@ namespace Security.Tests
             Assert.AreEqual(string.Empty, ContactlessHelper.Calculate_Policy_Restricted_Applications(items));
         }
 
+        [Test]
+        public void LoaderTreeWithEveryItemTypeIsCopied()
+        {
+            // Copy/paste, the .ldr save and the contactless dialog copy trees with ResourceManager.DeepClone.
+            var userInteraction = new ContactlessItemUserInteractionParameters();
+            userInteraction.Items.Add(new ContactlessItemGroupAuthorizationList { Group_Authorization_AID = "A0000000031010" });
+            userInteraction.Items.Add(new ContactlessItemCRELList { CREL_AID = "A0000000041010" });
+            userInteraction.Items.Add(new ContactlessItemPolicyRestrictedApplications { Policy_Restricted_Application_AID = "A0000000051010" });
+            var protocolParameters = new ContactlessItemProtocolParameters();
+            protocolParameters.Items.Add(new ContactlessItemProtocolProfiles());
+            var readerMode = new ContactlessItemReaderModeParameters();
+            readerMode.Items.Add(new ContactlessItemProtocolParametersTypeA());
+            readerMode.Items.Add(new ContactlessItemProtocolParametersTypeB());
+            var contactless = new ContactlessItemRoot();
+            contactless.Items.Add(protocolParameters);
+            contactless.Items.Add(userInteraction);
+            contactless.Items.Add(readerMode);
+
+            var package = new LoaderItemPackage();
+            package.Items.Add(new LoaderItemApplet { ContactlessItems = new ObservableCollection<object> { contactless } });
+            var scp80 = new LoaderItemCommunicationProtocol { SelectedSCP80Keyset = new SCP80 { Name = "sms" } };
+            var security = new LoaderItemSecurityProtocol { ItemParent = scp80, SelectedSCP03Keyset = new SCP03(), SD_AID = "A000000151000000" };
+            scp80.Items.Add(security);
+            security.Items.Add(package);
+            var root = new LoaderItemRoot();
+            root.Items.Add(new LoaderItemReset());
+            root.Items.Add(new LoaderItemApdu { ApduCommand = "00A4040000" });
+            root.Items.Add(new LoaderItemScript { ScriptFileName = "update.txt" });
+            root.Items.Add(scp80);
+            root.Items.Add(new LoaderItemCommunicationProtocol { SelectedProtocol = CommunicationProtocol.SCP81, SelectedSCP81Keyset = new SCP81 { Name = "https" } });
+            root.Items.Add(new LoaderItemCommunicationProtocol { SelectedProtocol = CommunicationProtocol.CAT_TP, SelectedCATTPKeyset = new CATTP { Name = "cat_tp" } });
+
+            var copy = ResourceManager.DeepClone(root);
+
+            var copiedSecurity = (LoaderItemSecurityProtocol)((LoaderItemCommunicationProtocol)copy.Items[3]).Items[0];
+            Assert.AreEqual("A000000151000000", copiedSecurity.SD_AID);
+            Assert.AreSame(copy.Items[3], copiedSecurity.ItemParent);
+            var copiedApplet = (LoaderItemApplet)((LoaderItemPackage)copiedSecurity.Items[0]).Items[0];
+            var copiedUserInteraction = (ContactlessItemUserInteractionParameters)((ContactlessItemRoot)copiedApplet.ContactlessItems[0]).Items[1];
+            Assert.AreEqual("A0000000041010", ((ContactlessItemCRELList)copiedUserInteraction.Items[1]).CREL_AID);
+            Assert.AreEqual("https", ((LoaderItemCommunicationProtocol)copy.Items[4]).SelectedSCP81Keyset.Name);
+            Assert.AreEqual("cat_tp", ((LoaderItemCommunicationProtocol)copy.Items[5]).SelectedCATTPKeyset.Name);
+        }
+
         /// <summary>
         /// Runs a loader tree on the stand-in card and collects the log lines, commands and responses.
         /// </summary>

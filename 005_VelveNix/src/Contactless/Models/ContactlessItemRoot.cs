@@ -26,6 +26,7 @@ namespace VelveNix.Contactless.Models
         private ObservableCollection<object> m_items = new ObservableCollection<object>();
         private string m_Name = "Contactless Configurations";
         private bool m_IsNodeSelected;
+        [NonSerialized]
         private LoaderAppletViewModel m_AppletViewModel;
 
         public ContactlessItemType Type

@@ -9,9 +9,8 @@ using System.Windows;
 namespace VelveNix.Models.Configurations
 {
     /// <summary>
-    /// BinaryFormatter writes every instance field not marked NonSerialized, including the dialog
-    /// view-model reference below, so that object's type must be serializable as well or
-    /// serializing this profile throws.
+    /// BinaryFormatter writes every instance field not marked NonSerialized; the dialog view-model
+    /// reference below is not serializable, so it is left out of copies and saved files.
     /// </summary>
     [Serializable]
     public class CATTP : INotifyPropertyChanged
@@ -20,6 +19,7 @@ namespace VelveNix.Models.Configurations
         /// Stored alongside the copied values; none of the properties read through it, so changing
         /// the dialog later does not change them.
         /// </summary>
+        [NonSerialized]
         SecureChannelCATTPDialogViewModel SecureChannelCATTPDialogViewModel;
 
         //CatTPLayer

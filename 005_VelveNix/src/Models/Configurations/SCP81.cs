@@ -22,6 +22,7 @@ namespace VelveNix.Models.Configurations
         /// <summary>
         /// Reference to SecureChannel81DialogViewModel used for Callback Function
         /// </summary>
+        [NonSerialized]
         private SecureChannel81DialogViewModel secureChannel81DialogViewModel;
 
         #endregion Declaration
