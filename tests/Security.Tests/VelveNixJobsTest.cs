@@ -5,6 +5,7 @@ namespace Security.Tests
     using System.Collections.ObjectModel;
     using System.IO;
     using System.Linq;
+    using System.Reflection;
     using System.Text;
     using System.Xml;
     using NUnit.Framework;
@@ -131,6 +132,39 @@ namespace Security.Tests
             CollectionAssert.AreEqual(
                 new[] { "Power On", "ATR : 3B80800101", "Reset", "ATR : 3B80800101", "# : update record", "INI : 0102", "Reset", "ATR : 3B80800101", "Power Off" },
                 messages.Take(messages.Count - 1));
+        }
+
+        [Test]
+        public void AppletInstallCarriesItsContactlessParametersInTheEfBlock()
+        {
+            var applet = new LoaderItemApplet
+            {
+                PackageAID = "A0000000871002",
+                AppletAID = "A000000087100201",
+                InstanceAID = "A000000087100201",
+                IsContactlessConfigurations = true,
+                ContactlessProtocolParameters = "800181",
+                UserInteractionPatameters = "A1074F05A000000003",
+                ReaderModeParameters = "860101",
+                CumulativeGrantedVolatileMemory = "0100",
+            };
+
+            // An applet under a secure channel sends INSTALL through SessionManager.TransmitCommand(command, true),
+            // which names WPF's Window (ServiceLocator.ShowError) and so can't run under Mono. Inside an SCP02/SCP03
+            // session under SCP80 the same INSTALL is collected in FinalCommand instead: run the applet step there.
+            var execution = new LoaderExecution();
+            typeof(LoaderExecution).GetField("sessionManager", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(execution, new SessionManager(string.Empty, new SCP03()) { OverConfiguration = new SCP80() });
+            typeof(LoaderExecution).GetMethod("ExecuteApplet", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(execution, new object[] { applet });
+
+            // INSTALL [for install and make selectable]: the EF block holds the contactless TLVs
+            // as they are, followed by the toolkit parameters (CA) of a SIM applet.
+            Assert.AreEqual(
+                "80E60C00" + "48" + "07A0000000871002" + "08A000000087100201" + "08A000000087100201" + "03000000"
+                + "28" + "C900" + "EF24" + "A003800181" + "A109A1074F05A000000003" + "B003860101" + "82020100"
+                + "CA09000010010000000000" + "00",
+                execution.FinalCommand);
         }
 
         [TestCase("9000", "A000", "APDU Response Mismatch")]

@@ -800,8 +800,7 @@ namespace VelveNix.Loader
 
         /// <summary>
         /// This builds the contactless TLVs (A0, A1, B0, 82, 83), each with a one-byte length, for
-        /// the fields that are set. The result is prefixed with its own length by
-        /// DataLenGreaterThan255.
+        /// the fields that are set. The caller puts them in the EF block as they are.
         /// </summary>
         private string EFDataForContactLessContactless(object item)
         {
@@ -834,7 +833,6 @@ namespace VelveNix.Loader
                         + applet.CumulativeGrantedNonVolatileMemory.Replace(" ", "");
                 }
             }
-            EFToSend = DataLenGreaterThan255(EFToSend);
             return EFToSend;
         }
 

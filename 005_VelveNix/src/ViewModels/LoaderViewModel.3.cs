@@ -81,9 +81,9 @@ namespace VelveNix.ViewModels
                     if (node["SelectedCATTPKeyset"]["PORResponseMessageType"] != null)
                         currentLoaderItem.SelectedCATTPKeyset.PORResponseMessageType = (PORResponseMessageType)(Enum.Parse(typeof(PORResponseMessageType), node["SelectedCATTPKeyset"]["PORResponseMessageType"].InnerText));
                     if (node["SelectedCATTPKeyset"]["KICkeyIndex"] != null)
-                        currentLoaderItem.SelectedCATTPKeyset.KICAlgoKeyIndex = (KICkeyIndex)(Enum.Parse(typeof(KICkeyIndex), node["SelectedCATTPKeyset"]["KICkeyIndex"].InnerText));
+                        currentLoaderItem.SelectedCATTPKeyset.KICAlgoKeyIndex = (KICkeyIndex)(Enum.Parse(typeof(KICkeyIndex), "_" + node["SelectedCATTPKeyset"]["KICkeyIndex"].InnerText.Substring(1)));
                     if (node["SelectedCATTPKeyset"]["KIDkeyIndex"] != null)
-                        currentLoaderItem.SelectedCATTPKeyset.KIDAlgokeyIndex = (KIDkeyIndex)(Enum.Parse(typeof(KIDkeyIndex), node["SelectedCATTPKeyset"]["KIDkeyIndex"].InnerText));
+                        currentLoaderItem.SelectedCATTPKeyset.KIDAlgokeyIndex = (KIDkeyIndex)(Enum.Parse(typeof(KIDkeyIndex), "_" + node["SelectedCATTPKeyset"]["KIDkeyIndex"].InnerText.Substring(1)));
                     if (node["SelectedCATTPKeyset"]["CommandDataFormat"] != null)
                         currentLoaderItem.SelectedCATTPKeyset.CommandDataFormat = (CommandDataFormat)(Enum.Parse(typeof(CommandDataFormat), node["SelectedCATTPKeyset"]["CommandDataFormat"].InnerText));
                     if (node["SelectedCATTPKeyset"]["CRCMode"] != null)
@@ -127,9 +127,9 @@ namespace VelveNix.ViewModels
                         if (node["SelectedCATTPKeyset"]["OTA_PORResponseMessageType"] != null)
                             currentLoaderItem.SelectedCATTPKeyset.OTA_PORResponseMessageType = (PORResponseMessageType)(Enum.Parse(typeof(PORResponseMessageType), node["SelectedCATTPKeyset"]["OTA_PORResponseMessageType"].InnerText));
                         if (node["SelectedCATTPKeyset"]["OTA_KICkeyIndex"] != null)
-                            currentLoaderItem.SelectedCATTPKeyset.OTA_KICAlgoKeyIndex = (KICkeyIndex)(Enum.Parse(typeof(KICkeyIndex), node["SelectedCATTPKeyset"]["OTA_KICkeyIndex"].InnerText));
+                            currentLoaderItem.SelectedCATTPKeyset.OTA_KICAlgoKeyIndex = (KICkeyIndex)(Enum.Parse(typeof(KICkeyIndex), "_" + node["SelectedCATTPKeyset"]["OTA_KICkeyIndex"].InnerText.Substring(1)));
                         if (node["SelectedCATTPKeyset"]["OTA_KIDkeyIndex"] != null)
-                            currentLoaderItem.SelectedCATTPKeyset.OTA_KIDAlgokeyIndex = (KIDkeyIndex)(Enum.Parse(typeof(KIDkeyIndex), node["SelectedCATTPKeyset"]["OTA_KIDkeyIndex"].InnerText));
+                            currentLoaderItem.SelectedCATTPKeyset.OTA_KIDAlgokeyIndex = (KIDkeyIndex)(Enum.Parse(typeof(KIDkeyIndex), "_" + node["SelectedCATTPKeyset"]["OTA_KIDkeyIndex"].InnerText.Substring(1)));
                         if (node["SelectedCATTPKeyset"]["OTA_CommandDataFormat"] != null)
                             currentLoaderItem.SelectedCATTPKeyset.OTA_CommandDataFormat = (CommandDataFormat)(Enum.Parse(typeof(CommandDataFormat), node["SelectedCATTPKeyset"]["OTA_CommandDataFormat"].InnerText));
                         if (node["SelectedCATTPKeyset"]["OTA_CRCMode"] != null)
@@ -168,9 +168,9 @@ namespace VelveNix.ViewModels
                         if (node["SelectedCATTPKeyset"]["PORResponseMessageType"] != null)
                             currentLoaderItem.SelectedCATTPKeyset.OTA_PORResponseMessageType = (PORResponseMessageType)(Enum.Parse(typeof(PORResponseMessageType), node["SelectedCATTPKeyset"]["PORResponseMessageType"].InnerText));
                         if (node["SelectedCATTPKeyset"]["KICkeyIndex"] != null)
-                            currentLoaderItem.SelectedCATTPKeyset.OTA_KICAlgoKeyIndex = (KICkeyIndex)(Enum.Parse(typeof(KICkeyIndex), node["SelectedCATTPKeyset"]["KICkeyIndex"].InnerText));
+                            currentLoaderItem.SelectedCATTPKeyset.OTA_KICAlgoKeyIndex = (KICkeyIndex)(Enum.Parse(typeof(KICkeyIndex), "_" + node["SelectedCATTPKeyset"]["KICkeyIndex"].InnerText.Substring(1)));
                         if (node["SelectedCATTPKeyset"]["KIDkeyIndex"] != null)
-                            currentLoaderItem.SelectedCATTPKeyset.OTA_KIDAlgokeyIndex = (KIDkeyIndex)(Enum.Parse(typeof(KIDkeyIndex), node["SelectedCATTPKeyset"]["KIDkeyIndex"].InnerText));
+                            currentLoaderItem.SelectedCATTPKeyset.OTA_KIDAlgokeyIndex = (KIDkeyIndex)(Enum.Parse(typeof(KIDkeyIndex), "_" + node["SelectedCATTPKeyset"]["KIDkeyIndex"].InnerText.Substring(1)));
                         if (node["SelectedCATTPKeyset"]["CommandDataFormat"] != null)
                             currentLoaderItem.SelectedCATTPKeyset.OTA_CommandDataFormat = (CommandDataFormat)(Enum.Parse(typeof(CommandDataFormat), node["SelectedCATTPKeyset"]["CommandDataFormat"].InnerText));
                         if (node["SelectedCATTPKeyset"]["CRCMode"] != null)

@@ -110,9 +110,9 @@ namespace VelveNix.ViewModels
             // The XML element name (KICkeyIndex) differs from the property it sets
             // (KICAlgoKeyIndex). Renaming either one breaks older project files.
             if (selectedSCPNode["KICkeyIndex"] != null)
-                selectedScp.KICAlgoKeyIndex = (KICkeyIndex)Enum.Parse(typeof(KICkeyIndex), selectedSCPNode["KICkeyIndex"].InnerText);
+                selectedScp.KICAlgoKeyIndex = (KICkeyIndex)Enum.Parse(typeof(KICkeyIndex), "_" + selectedSCPNode["KICkeyIndex"].InnerText.Substring(1));
             if (selectedSCPNode["KIDkeyIndex"] != null)
-                selectedScp.KIDAlgokeyIndex = (KIDkeyIndex)Enum.Parse(typeof(KIDkeyIndex), selectedSCPNode["KIDkeyIndex"].InnerText);
+                selectedScp.KIDAlgokeyIndex = (KIDkeyIndex)Enum.Parse(typeof(KIDkeyIndex), "_" + selectedSCPNode["KIDkeyIndex"].InnerText.Substring(1));
             if (selectedSCPNode["CommandDataFormat"] != null)
                 selectedScp.CommandDataFormat = (CommandDataFormat)Enum.Parse(typeof(CommandDataFormat), selectedSCPNode["CommandDataFormat"].InnerText);
             if (selectedSCPNode["CRCMode"] != null)

@@ -99,7 +99,7 @@ namespace VelveNix.Models.Configurations
                                 scp80fromxml.PORSecurity = (PORSecurity)Enum.Parse(typeof(PORSecurity), childNode.InnerText, true);
                                 break;
                             case nameof(scp80fromxml.PORResponseMessageTypeDeliver):
-                                if (childNode.InnerText == "TRUE")
+                                if (childNode.InnerText.ToUpper() == "TRUE")
                                 {
                                     scp80fromxml.PORResponseMessageTypeDeliver = true;
                                 }
