@@ -91,7 +91,7 @@ namespace VelveNix.Common.Controls
         public int TabSelectedIndex
         {
             get { return mTabSelectedIndex; }
-            set { mTabSelectedIndex = value; OnPropertyChanged("TabSelectedIndex"); }
+            set { mTabSelectedIndex = value; OnPropertyChanged("TabSelectedIndex"); NevigationButtonControl(); }
         }
 
         public bool IsNextButtonEnable

@@ -2,6 +2,7 @@
 
 using System;
 using System.Text;
+using Prism.Commands;
 using VelveNix.Enums;
 using VelveNix.ViewModel.Base;
 
@@ -45,6 +46,7 @@ namespace VelveNix.Common.Controls
             // newly opened dialog starts unchanged.
             SCP80VM.IsUiChange = false;
             OTA_SCP80VM.IsUiChange = false;
+            CmdSameAsPush = new DelegateCommand(ExecuteSameAsPush);
         }
         #endregion CONSTRUCTOR
 
@@ -54,6 +56,8 @@ namespace VelveNix.Common.Controls
             get { return mIsUiChange; }
             set { mIsUiChange = value; OnPropertyChanged("IsUiChange"); }
         }
+
+        public DelegateCommand CmdSameAsPush { get; set; }
 
         public SecureChannel80DialogViewModel SCP80VM
         {
@@ -147,6 +151,37 @@ namespace VelveNix.Common.Controls
             if (!string.IsNullOrEmpty(value) && value.Replace(" ", "").Length % 2 != 0)
                 return propertyName + " should be in byte format.";
             return "";
+        }
+        /// <summary>
+        /// "Same As Push": the OTA keyset takes the push keyset's values, in the order the CAT_TP
+        /// keyset screen fills them for an entry without an OTA keyset of its own.
+        /// </summary>
+        private void ExecuteSameAsPush()
+        {
+            OTA_SCP80VM.CounterMode = SCP80VM.CounterMode;
+            OTA_SCP80VM.PORStatus = SCP80VM.PORStatus;
+            OTA_SCP80VM.PORSecurity = SCP80VM.PORSecurity;
+            OTA_SCP80VM.PORResponseMessageTypeDeliver = SCP80VM.PORResponseMessageTypeDeliver;
+            OTA_SCP80VM.PORResponseMessageType = SCP80VM.PORResponseMessageType;
+            OTA_SCP80VM.CipherMode = SCP80VM.CipherMode;
+            OTA_SCP80VM.KICAlgoMode = SCP80VM.KICAlgoMode;
+            OTA_SCP80VM.KICAlgoKeyIndex = SCP80VM.KICAlgoKeyIndex;
+            OTA_SCP80VM.IntegrityMode = SCP80VM.IntegrityMode;
+            OTA_SCP80VM.KIDAlgoMode = SCP80VM.KIDAlgoMode;
+            OTA_SCP80VM.KIDAlgokeyIndex = SCP80VM.KIDAlgokeyIndex;
+            OTA_SCP80VM.MACLengthMode = SCP80VM.MACLengthMode;
+            OTA_SCP80VM.CRCMode = SCP80VM.CRCMode;
+            OTA_SCP80VM.KeyLengthKIC = SCP80VM.KeyLengthKIC;
+            OTA_SCP80VM.KeyLengthKID = SCP80VM.KeyLengthKID;
+            OTA_SCP80VM.KIC = SCP80VM.KIC;
+            OTA_SCP80VM.KID = SCP80VM.KID;
+            OTA_SCP80VM.TAR = SCP80VM.TAR;
+            OTA_SCP80VM.TxtKICLength = SCP80VM.TxtKICLength;
+            OTA_SCP80VM.TxtKIDLength = SCP80VM.TxtKIDLength;
+            OTA_SCP80VM.SPI = SCP80VM.SPI;
+            OTA_SCP80VM.KeyKIC = SCP80VM.KeyKIC;
+            OTA_SCP80VM.KeyKID = SCP80VM.KeyKID;
+            OTA_SCP80VM.CommandDataFormat = SCP80VM.CommandDataFormat;
         }
         #endregion Methods
     }
