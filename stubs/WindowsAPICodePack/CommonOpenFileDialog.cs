@@ -1,5 +1,5 @@
-// Stand-in for the Windows API Code Pack's Microsoft.WindowsAPICodePack.Dialogs.CommonOpenFileDialog: a file or
-// folder picker, handing on to the Windows Forms OpenFileDialog and FolderBrowserDialog.
+// Stand-in for the Windows API Code Pack's Microsoft.WindowsAPICodePack.Dialogs.CommonOpenFileDialog as the program
+// uses it, a folder picker (every caller sets IsFolderPicker), handing on to the Windows Forms FolderBrowserDialog.
 namespace Microsoft.WindowsAPICodePack.Dialogs
 {
     using System;
@@ -11,13 +11,12 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
     /// </summary>
     public enum CommonFileDialogResult
     {
-        None = 0,
         Ok = 1,
         Cancel = 2
     }
 
     /// <summary>
-    /// Picks one file, or one folder when IsFolderPicker is set; FileName holds the choice.
+    /// Picks one folder; FileName holds the choice.
     /// </summary>
     public class CommonOpenFileDialog : IDisposable
     {
@@ -46,25 +45,14 @@ namespace Microsoft.WindowsAPICodePack.Dialogs
 
         private CommonFileDialogResult Show(Forms.IWin32Window owner)
         {
-            Forms.CommonDialog dialog;
-            if (this.IsFolderPicker)
-            {
-                dialog = new Forms.FolderBrowserDialog { Description = this.Title, ShowNewFolderButton = true };
-            }
-            else
-            {
-                dialog = new Forms.OpenFileDialog { Title = this.Title, CheckFileExists = true };
-            }
-
-            using (dialog)
+            using (var dialog = new Forms.FolderBrowserDialog { Description = this.Title, ShowNewFolderButton = true })
             {
                 if (dialog.ShowDialog(owner) != Forms.DialogResult.OK)
                 {
                     return CommonFileDialogResult.Cancel;
                 }
 
-                Forms.FolderBrowserDialog folderDialog = dialog as Forms.FolderBrowserDialog;
-                this.FileName = folderDialog != null ? folderDialog.SelectedPath : ((Forms.OpenFileDialog)dialog).FileName;
+                this.FileName = dialog.SelectedPath;
                 return CommonFileDialogResult.Ok;
             }
         }

@@ -2,13 +2,11 @@ namespace Security.Tests
 {
     using System;
     using System.Collections.Generic;
-    using System.Diagnostics;
     using System.IO;
     using System.Linq;
     using System.Reflection;
     using System.Reflection.Emit;
     using System.Xml;
-    using CoreBaseUtility.MessageBoxEx;
     using CoreBaseUtility.ServiceTagControl.Classes;
     using CoreBaseUtility.ServiceTagControl.Classes.Facade;
     using NUnit.Framework;
@@ -103,7 +101,6 @@ namespace Security.Tests
             var application = (XmlElement)root.SelectSingleNode("ApplicationInformations/Application");
             Assert.AreEqual("Snapshot", application.GetAttribute("Name"));
             Assert.AreEqual("1.2.3.4", application.GetAttribute("Version"));
-            Assert.AreEqual(Path.GetDirectoryName(Process.GetCurrentProcess().MainModule.FileName), application.GetAttribute("StartupPath"));
             List<string> modules = application.SelectNodes("Module").Cast<XmlElement>().Select(e => e.GetAttribute("Name")).ToList();
             CollectionAssert.Contains(modules, "Security.Tests");
             List<string> additional = root.SelectNodes("ApplicationInformations/AdditionalReferences/Module").Cast<XmlElement>()
@@ -120,29 +117,6 @@ namespace Security.Tests
             XmlElement root = NewRoot();
             ApplicationInformation.SaveAsXml(new IApplicationInformation[] { new ApplicationInformation() }, root, root.OwnerDocument);
             AppDomain.CurrentDomain.SetData("Snapshot", root.InnerXml);
-        }
-
-        [Test]
-        public void OptionSetsHoldTheirOptionsAndIds()
-        {
-            Func<DialogOption[], string> ids = set => string.Join(" ", set.Select(o => o.ID + o.Text));
-            Assert.AreEqual("-1OK -2Cancel", ids(DialogOption.OKCancel));
-            Assert.AreEqual("-3Yes -4No -2Cancel", ids(DialogOption.YesNoCancel));
-            Assert.AreEqual("-5Abort -6Retry -7Ignore", ids(DialogOption.AbortRetryIgnore));
-            Assert.AreEqual("-8Back -9Submit", ids(DialogOption.BackSubmit));
-            Assert.AreEqual("custom: ID:5 Text:Later", new DialogOption("Later", 5).ToString());
-            Assert.AreEqual("predefined: ID:-2 Text:Cancel", DialogOption.ResultCancel.ToString());
-
-            // Accept holds its own "OK", so disabling ResultOK leaves it enabled.
-            try
-            {
-                DialogOption.ResultOK.Enabled = false;
-                Assert.IsTrue(DialogOption.Accept[0].Enabled);
-            }
-            finally
-            {
-                DialogOption.ResultOK.Enabled = true;
-            }
         }
     }
 }

@@ -53,7 +53,8 @@ namespace Security.Tests
             File.WriteAllText(plain, "keyset file contents");
             var files = new FileEncryptionDecryption();
             files.EncryptFile(plain, encrypted);
-            Assert.AreNotEqual(File.ReadAllBytes(plain), File.ReadAllBytes(encrypted));
+            // openssl enc -aes-128-cbc with the key and IV the class uses (the UTF-16 bytes of its passphrase)
+            Assert.AreEqual("CE4FCC8B5BFE059D728524516C6D04C3F84BC9735391E25E824EC4F62080E855", System.BitConverter.ToString(File.ReadAllBytes(encrypted)).Replace("-", ""));
             files.DecryptFile(encrypted, decrypted);
             Assert.AreEqual("keyset file contents", File.ReadAllText(decrypted));
             File.Delete(plain);

@@ -1,7 +1,9 @@
 namespace Security.Tests
 {
+    using System;
     using System.Collections.Generic;
     using System.Linq;
+    using System.Threading;
     using GALVENIX.IO.SmartCard;
     using GALVENIX.IO.SmartCard.DataTypes;
     using GALVENIX.IO.SmartCard.EnumTypes;
@@ -28,6 +30,26 @@ namespace Security.Tests
             CollectionAssert.AreEqual(CardAtr, atr.Key.Take(CardAtr.Length));
             CollectionAssert.AreEqual(new[] { Reader }, SmartCardIO.GetCardReaderNamefromATR(new byte[] { 0x3B, 0x80 }));
             CollectionAssert.IsEmpty(SmartCardIO.GetCardReaderNamefromATR(new byte[] { 0x3B, 0x9F }));
+        }
+
+        [Test]
+        public void ReportsTheSeatedCardOnceWhenDetectionStarts()
+        {
+            int inserted = 0;
+            EventHandler<EventArgs> count = (sender, e) => Interlocked.Increment(ref inserted);
+            using (var cardIo = new SmartCardIO(Reader, Protocols.T0))
+            {
+                // Detection starts in the constructor and waits 5 ms before its first look at the reader. It runs on
+                // a thread-pool thread, which can take seconds to come when earlier instances' loops hold the pool.
+                cardIo.CardInserted += count;
+                for (int waited = 0; inserted == 0 && waited < 60000; waited += 50)
+                {
+                    Thread.Sleep(50);
+                }
+
+                Thread.Sleep(200);
+                Assert.AreEqual(1, inserted);
+            }
         }
 
         [Test]

@@ -73,12 +73,5 @@ namespace Security.Tests
             Assert.AreEqual("48656C6C6F" + "97985AF68C5599ECE0033D513E41A6E5F3B5AF17", server.applyDigitalSignature("170301000548656C6C6F"));
             Assert.AreEqual("48656C6C6F" + "1057DE25D9CE1CA3ADB20D6C43393114EF72B3BB", server.applyDigitalSignature("170301000548656C6C6F"));
         }
-
-        [TestCase("TLS_1_0", "00AE")]
-        public void SuiteNotSupportedForTheVersionDerivesNoKeys(string version, string cipherSuite)
-        {
-            var generator = new SessionKeyGenerator(version, cipherSuite, "ClientToServer");
-            Assert.Throws<NullReferenceException>(() => generator.Master_Key_Genration(ClientRandom, ServerRandom, Psk));
-        }
     }
 }

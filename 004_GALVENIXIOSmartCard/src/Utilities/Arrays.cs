@@ -139,7 +139,7 @@ namespace GALVENIX.IO.SmartCard.Utilities
 		/// <param name="fillValue">This value will be copied into all elements of the array.</param>
 		/// <param name="offset">Index of the first array element to be filled.</param>
 		/// <param name="length">Number of elements that have to be filled.</param>
-		public static void FillArray<TArrayType>(this TArrayType[] array, TArrayType fillValue, int offset, int length)
+		public static void FillArray<TArrayType>(TArrayType[] array, TArrayType fillValue, int offset, int length)
 		{
 			// A failed check does not stop the fill; without ICloneable every slot holds the same
 			// reference.
@@ -166,7 +166,7 @@ namespace GALVENIX.IO.SmartCard.Utilities
 		/// <typeparam name="TArrayType">Type of the array and type of new object to be created.</typeparam>
 		/// <param name="array">Array which has to be filled with a specific value.</param>
 		/// <param name="getNewObject">This method will be called for each array element to create an instance for each element.</param>
-		public static void FillArray<TArrayType>(this TArrayType[] array, Arrays.CreateInstance<TArrayType> getNewObject)
+		public static void FillArray<TArrayType>(TArrayType[] array, Arrays.CreateInstance<TArrayType> getNewObject)
 		{
 			Arrays.FillArray<TArrayType>(array, getNewObject, 0, array.Length);
 		}
@@ -179,7 +179,7 @@ namespace GALVENIX.IO.SmartCard.Utilities
 		/// <param name="array">Array which has to be filled with a specific value.</param>
 		/// <param name="getNewObject">This method will be called for each array element to create an instance for each element.</param>
 		/// <param name="offset">Index of the first array element to be filled.</param>
-		public static void FillArray<TArrayType>(this TArrayType[] array, Arrays.CreateInstance<TArrayType> getNewObject, int offset)
+		public static void FillArray<TArrayType>(TArrayType[] array, Arrays.CreateInstance<TArrayType> getNewObject, int offset)
 		{
 			Arrays.FillArray<TArrayType>(array, getNewObject, offset, array.Length - offset);
 		}
@@ -193,7 +193,7 @@ namespace GALVENIX.IO.SmartCard.Utilities
 		/// <param name="getNewObject">This method will be called for each array element to create an instance for each element.</param>
 		/// <param name="offset">Index of the first array element to be filled.</param>
 		/// <param name="length">Number of elements that have to be filled.</param>
-		public static void FillArray<TArrayType>(this TArrayType[] array, Arrays.CreateInstance<TArrayType> getNewObject, int offset, int length)
+		public static void FillArray<TArrayType>(TArrayType[] array, Arrays.CreateInstance<TArrayType> getNewObject, int offset, int length)
 		{
 			// Length zero or less, or an empty array, returns before the offset is checked, so a
 			// bad offset goes unreported in that case.

@@ -17,11 +17,6 @@ namespace CoreBaseUtility.ServiceTagControl.Classes.Facade
         /// </summary>
         string CardReaderDeviceId { get; }
 
-        /// <summary>
-        /// Gets CardReaderDetails.
-        /// </summary>
-        string CardReaderDetails { get; }
-
         #endregion
     }
 }

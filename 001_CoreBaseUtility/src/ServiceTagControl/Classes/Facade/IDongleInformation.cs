@@ -17,11 +17,6 @@ namespace CoreBaseUtility.ServiceTagControl.Classes.Facade
         /// </summary>
         string DongleDeviceId { get; }
 
-        /// <summary>
-        /// Gets DongleDetails.
-        /// </summary>
-        string DongleDetails { get; }
-
         #endregion
     }
 }
