@@ -152,6 +152,7 @@ namespace VelveNix.Common.Controls
                 return propertyName + " should be in byte format.";
             return "";
         }
+
         /// <summary>
         /// "Same As Push": the OTA keyset takes the push keyset's values, in the order the CAT_TP
         /// keyset screen fills them for an entry without an OTA keyset of its own.
