@@ -2,6 +2,7 @@ namespace CoreBaseUtility.ServiceTagControl.Classes
 {
     #region
 
+    using System;
     using System.Collections.Generic;
     using System.Management;
     using System.Xml;
@@ -109,9 +110,9 @@ namespace CoreBaseUtility.ServiceTagControl.Classes
             ManagementObjectCollection attachedUsbHubs = usbSearcher.Get();
             foreach (ManagementObject usbEntry in attachedUsbHubs)
             {
-                // The match is exact and case-sensitive on the English display name, so a
-                // localized or differently named root hub is still reported.
-                if (usbEntry["Name"].ToString() != "USB Root Hub")
+                // Root hubs are recognised by their device id prefix, which does not depend on
+                // the display language or the USB version.
+                if (!usbEntry["DeviceID"].ToString().StartsWith("USB\\ROOT_HUB", StringComparison.OrdinalIgnoreCase))
                 {
                     // A null DeviceID or Name throws here and stops enumeration partway.
                     string dongleDeviceId = usbEntry["DeviceID"].ToString();
