@@ -200,10 +200,10 @@ namespace TLS {
            this.MAC_KEY_LENGTH = 32;
            this.finalMacType = "HmacSHA256";
            break;
-         // With str null, neither branch below matches. hamcAlgoType and hashAlgoType then keep
+         // With str empty, neither branch below matches. hamcAlgoType and hashAlgoType then keep
          // the values from any earlier call.
          default:
-           str = (string) null;
+           str = "";
            break;
        }
 
