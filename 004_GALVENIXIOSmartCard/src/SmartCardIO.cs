@@ -85,9 +85,9 @@ namespace GALVENIX.IO.SmartCard
         private static readonly IntPtr SCARD_PCI_T1;
 
         /// <summary>
-        /// Resource manager Context.
+        /// Resource manager context of this instance.
         /// </summary>
-        private static UInt32 _cardContext;
+        private UInt32 _cardContext;
 
         /// <summary>
         /// Card scope.
@@ -190,8 +190,7 @@ namespace GALVENIX.IO.SmartCard
             // Goes through the property, so CardProtocol and the backing field always agree from
             // construction on.
             this.CardProtocol = protocol;
-            // The scope and the context are static, so every instance shares them; constructing a
-            // second instance overwrites the context the first one uses.
+            // The scope is static, so every instance shares it; each instance holds its own context.
             _scope = CardScope.System;
             this.shareMode = CardShareMode.Exclusive;
 
@@ -699,15 +698,10 @@ namespace GALVENIX.IO.SmartCard
 
             //// Establish a WinSCard context
             uint readerHandle;
-            // The new context is written into the shared static, replacing the context that the
-            // instances and the detection loop use, and it is never released here.
+            // This context is local to the enumeration and is released once the list is read.
             var error = NativeMethods.SCardEstablishContext((uint)_scope, null, null, out readerHandle);
 
-            if (error == ScardSuccess)
-            {
-                _cardContext = readerHandle;
-            }
-            else
+            if (error != ScardSuccess)
             {
                 throw new SmartcardException(CardErrorCode.GetErrorCodeDetails(error), error);
             }
@@ -717,6 +711,7 @@ namespace GALVENIX.IO.SmartCard
 
             if (error != ScardSuccess)
             {
+                NativeMethods.SCardReleaseContext(readerHandle);
                 throw new SmartcardException(CardErrorCode.GetErrorCodeDetails(error), error);
             }
 
@@ -724,6 +719,7 @@ namespace GALVENIX.IO.SmartCard
 
             //// Get list of readers.
             error = NativeMethods.SCardListReaders(readerHandle, null, deviceList, out bufferSize);
+            NativeMethods.SCardReleaseContext(readerHandle);
 
             if (error != ScardSuccess)
             {
@@ -1210,7 +1206,7 @@ namespace GALVENIX.IO.SmartCard
                 this.DisconnectCard();                
             }
 
-            // This releases the shared static context, which other live instances also depend on.
+            // This releases the instance's own context; other live instances keep theirs.
             this.ReleaseContext();
         }
 

@@ -101,6 +101,9 @@ namespace Security.Tests
         {
             using (var cardIo = new SmartCardIO(Reader, Protocols.T0))
             {
+                // Another instance that comes and goes releases its own context, not this one's.
+                new SmartCardIO(Reader, Protocols.T0).Dispose();
+
                 bool isCardSeated, isCardConnected;
                 cardIo.GetReaderStatus(out isCardSeated, out isCardConnected);
                 Assert.IsTrue(isCardSeated);
