@@ -39,11 +39,18 @@ namespace GALVENIX.IO.SmartCard.Utilities
 			int num2 = 0;
 			while (num < index + length)
 			{
-				// Only value-type elements are copied, so a cloneable reference type leaves the
-				// new array full of null.
+				// Value-type elements are copied directly; cloneable reference elements are cloned.
 				if (type.IsValueType)
 				{
 					array2.SetValue(array.GetValue(num), num2);
+				}
+				else
+				{
+					object value = array.GetValue(num);
+					if (value != null)
+					{
+						array2.SetValue(((ICloneable)value).Clone(), num2);
+					}
 				}
 				num++;
 				num2++;
