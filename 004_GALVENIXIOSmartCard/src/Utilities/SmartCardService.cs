@@ -33,6 +33,7 @@ namespace GALVENIX.IO.SmartCard.Utilities
         private static bool GetStatus()
         {
             bool status = false;
+            serviceController.Refresh();
 
             // Every status other than Running, pending states included, is reported as false.
             if (serviceController.Status.Equals(ServiceControllerStatus.Running))
@@ -58,6 +59,7 @@ namespace GALVENIX.IO.SmartCard.Utilities
         {
             try
             {
+                serviceController.Refresh();
                 // Only a fully stopped service is started; a service in any pending state is left
                 // as it is and Start returns at once.
                 if (serviceController.Status.Equals(ServiceControllerStatus.Stopped))
@@ -83,6 +85,7 @@ namespace GALVENIX.IO.SmartCard.Utilities
         {
             try
             {
+                serviceController.Refresh();
                 // Only a running service is stopped; paused or pending services are left alone.
                 if (serviceController.Status.Equals(ServiceControllerStatus.Running))
                 {
