@@ -163,7 +163,7 @@ namespace VelveNix.CommandsManager
             // Fixed event list, device identities and channel status come first. They are followed
             // by channel data length B7 01 holding the byte count of dataToAppend: 20 hex
             // characters give 0A.
-            dataToAppend = "D60E99010982028281B8028100B701" + HexStringConverter.DecimalToHexString(dataToAppend.Length /2) + dataToAppend;
+            dataToAppend = "D6" + HexStringConverter.DecimalToHexString(14 + dataToAppend.Length / 2) + "99010982028281B8028100B701" + HexStringConverter.DecimalToHexString(dataToAppend.Length /2) + dataToAppend;
             byte length = HexStringConverter.ToByte(HexStringConverter.GetLengthAsRequired(dataToAppend, 1, "WithCoiceOfLength"));
             return new ApduCommand(ResourceManager.ClassByte, 0xC2, 00, 00, length, HexStringConverter.ToByteArray(dataToAppend, HexStringConverter.HexSeparator.None));
         }
