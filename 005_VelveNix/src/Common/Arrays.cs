@@ -89,8 +89,7 @@ namespace VelveNix.Common
         }
 
         /// <summary>
-        /// When fillValue is ICloneable a single clone is made and passed to the value overload
-        /// again, which clones it once more for the range.
+        /// When fillValue is ICloneable a separate clone is made for every slot in the range.
         /// </summary>
         public static void FillArray<ArrayType>(ArrayType[] array, ArrayType fillValue, int offset, int length)
         {
@@ -98,7 +97,7 @@ namespace VelveNix.Common
 
             if (fillValue is ICloneable)
             {
-                FillArray(array, (ArrayType)((ICloneable)fillValue).Clone(), offset, length);
+                FillArray(array, delegate() { return (ArrayType)((ICloneable)fillValue).Clone(); }, offset, length);
             }
             else
             {
