@@ -4,6 +4,7 @@ using VelveNix.Enums;
 using VelveNix.Exceptions;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
@@ -40,11 +41,12 @@ namespace VelveNix.Common
                             // Substring(8, 2) throw before any length check.
                             int le = HexStringConverter.HexStringToDecimal(dataToBeParse.Substring(8, 2));
                             // A zero length byte, or nothing after char 10, leaves a 5-byte header
-                            // alone. Otherwise Le bytes of data are taken as part of this command.
+                            // alone. Otherwise, except for C0, B0 and B2, Le bytes of data are taken
+                            // as part of this command.
                             if (!dataToBeParse.Substring(8, 2).Equals("00") && dataToBeParse.Length > 10)
                             {
                                 string characterAfterLe;
-                                if (ins == "C0")
+                                if (ins == "C0" || ins == "B0" || ins == "B2")
                                 {
                                     characterAfterLe = dataToBeParse.Substring(10);
                                 }
@@ -59,7 +61,7 @@ namespace VelveNix.Common
                                 {
                                     le++;
                                 }
-                                if (ins == "C0")
+                                if (ins == "C0" || ins == "B0" || ins == "B2")
                                 {
                                     parsedApdu.Add(dataToBeParse.Substring(0, 10));
                                     dataToBeParse = dataToBeParse.Substring(10);
@@ -272,19 +274,20 @@ namespace VelveNix.Common
         }
 
         /// <summary>
-        /// Takes the value after the first "23" in the text and checks its 81, 82 or 83 long-form
-        /// length against the rest. The last 4 chars are removed as the status word.
+        /// Takes the value after the first byte-aligned "23" whose length fits the rest and checks
+        /// its 81, 82 or 83 long-form length against the rest. The last 4 chars are removed as the
+        /// status word.
         /// </summary>
         public static string ParseExpandedResponse(string data)
         {
             int responseLen = 0;
-            // This is a plain text search, so "23" can also match across byte boundaries or inside
-            // the data itself.
+            // The tag is searched on byte boundaries, and its length must cover the rest exactly.
             if (data.Contains("23"))
             {
                 string remData;
-                string tempStr = data.Substring(data.IndexOf("23") + 2);
-                switch (data.Substring(data.IndexOf("23") + 2, 2))
+                int tagIndex = FindExpandedResponseTag(data);
+                string tempStr = data.Substring(tagIndex + 2);
+                switch (data.Substring(tagIndex + 2, 2))
                 {
                     case "81":
                         responseLen = Convert.ToInt16(tempStr.Substring(2, 2), 16) * 2;
@@ -450,5 +453,24 @@ namespace VelveNix.Common
         }
 
         #endregion
+
+        private static int FindExpandedResponseTag(string data)
+        {
+            for (int i = 0; i + 4 <= data.Length; i += 2)
+            {
+                if (!data.Substring(i, 2).Equals("23"))
+                    continue;
+                string rest = data.Substring(i + 2);
+                string first = rest.Substring(0, 2);
+                int lenStart = (first == "81" || first == "82" || first == "83") ? 2 : 0;
+                int lenChars = first == "82" ? 4 : first == "83" ? 6 : 2;
+                int len;
+                if (rest.Length >= lenStart + lenChars
+                    && int.TryParse(rest.Substring(lenStart, lenChars), NumberStyles.HexNumber, null, out len)
+                    && rest.Length == len * 2 + lenStart + lenChars)
+                    return i;
+            }
+            return data.IndexOf("23");
+        }
     }
 }
