@@ -78,6 +78,7 @@ namespace VelveNix.Common.Controls
             // The setters in the nested view model may have marked it as changed while it was
             // being built. This resets it so a newly opened dialog starts unchanged.
             SCP80VM.IsUiChange = false;
+            IsUiChange = false;
         }
         #endregion CONSTRUCTOR
         
