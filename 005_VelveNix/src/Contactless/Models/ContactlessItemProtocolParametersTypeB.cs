@@ -74,7 +74,7 @@ namespace VelveNix.Contactless.Models
         {
             get
             {
-                return ContactlessItemType.ProtocolParametersForTypeA;
+                return ContactlessItemType.ProtocolParametersForTypeB;
             }
         }
 
