@@ -891,7 +891,7 @@ namespace VelveNix.Enums
         /// UICCAccessMechanism (equals 0x03000000) signifies UICC Access as per item B9 in EN 101 266
         /// </summary>
         [Description("UICC access mechanism")]
-        UICCAccessMechanism = 50331647,
+        UICCAccessMechanism = 50331648,
         /// <summary>
         /// ProprietaryMechanism (equals 0x80) signifies Proprietary access mechanism as per item B9 in EN 101 266
         /// </summary>
