@@ -186,6 +186,10 @@ namespace VelveNix.Models.Configurations
             catch (Exception)
             {
             }
+            finally
+            {
+                File.Delete(filepath + @"\output.xml");
+            }
         }
 
         public T ReadFile()
