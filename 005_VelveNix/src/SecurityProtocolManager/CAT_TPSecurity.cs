@@ -402,6 +402,7 @@ namespace VelveNix.SecurityProtocolManager
         public bool EstablishSession()
         {
             isSessionOpened = false;
+            this.mandatoryTlvsCount = 0;
 
             ApduResponse response = null;
             ApduCommand envDataAvailable = sendAdministrativeSessionCommand(ref response);
@@ -820,7 +821,7 @@ namespace VelveNix.SecurityProtocolManager
         /// Answers proactive commands until the expected one is fetched. More Time and Timer get a
         /// new data-available envelope. Receive Data arriving while Send Data is expected is
         /// acknowledged with ack + 1 and an empty data length. Close Channel ends the session and
-        /// throws. The loop only moves on when the card returns 91xx.
+        /// throws. The loop only moves on when the card returns 91xx; any other status throws.
         /// </summary>
         private bool ExecuteTerminalResponse_FetchResponse(CommandType expectedCommandType)
         {
@@ -839,6 +840,10 @@ namespace VelveNix.SecurityProtocolManager
                     fetchResponse = TransmitCommand(cmd);
                     tlvList = CommonUtility.ProactiveCommand_Parser(fetchResponse.ResponseData);
                     commandType = GetCommandType(tlvList);
+                }
+                else
+                {
+                    throw new VelveNixException("Invalid terminal response status: " + res.Sw1Sw2);
                 }
                 if (commandType == CommandType.MoreTime)
                 {
@@ -1887,13 +1892,13 @@ namespace VelveNix.SecurityProtocolManager
 
                             try
                             {
-                                listData = totalDataToBeSend.Substring(0, this.util.lengthInRecieveCommand * 2);
-                                totalDataToBeSend = totalDataToBeSend.Substring((this.util.lengthInRecieveCommand * 2));
+                                int takeLength = Math.Min(this.util.lengthInRecieveCommand, tempBufferLength);
+                                listData = totalDataToBeSend.Substring(0, takeLength * 2);
+                                totalDataToBeSend = totalDataToBeSend.Substring(takeLength * 2);
 
                                 listData = "36" + HexStringConverter.GetLengthAsRequired(listData, 0, HexStringConverter.HexLengthFormat.WithProactiveLength) + listData;
-                                // Counts down the card's buffer size. A request larger than what
-                                // is left does not reduce it.
-                                tempBufferLength = tempBufferLength >= this.util.lengthInRecieveCommand ? tempBufferLength - this.util.lengthInRecieveCommand : tempBufferLength;
+                                // Counts down the card's buffer size; the final take ends the pass.
+                                tempBufferLength -= takeLength;
                                 if (tempBufferLength == 0)
                                 {
                                     listData = listData + "370100";
