@@ -128,6 +128,7 @@ namespace VelveNix.SecurityProtocolManager
             catch (Exception)
             {
                 seq_counter++;
+                throw;
             }
             finally
             {
