@@ -251,6 +251,7 @@ namespace VelveNix.SecurityProtocolManager
             catch
             {
                 seq_counter++;
+                throw;
             }
             finally
             {
@@ -373,7 +374,7 @@ namespace VelveNix.SecurityProtocolManager
             // Counter is left-padded with zeros to one 16-byte block, for example 3 becomes 30
             // zeros followed by "03". That block is then encrypted under S-ENC with a zero IV to
             // form the ICV.
-            string str = this.Counter.ToString("X2");
+            string str = this.Counter.ToString("X32");
             while (str.Length % 32 != 0)
             {
                 str = "00" + str;
