@@ -13,6 +13,8 @@ namespace Security.Tests
     using VelveNix.Enums;
     using VelveNix.Exceptions;
     using VelveNix.Loader;
+    using VelveNix.Models.Configurations;
+    using VelveNix.SecurityProtocolManager;
     using VelveNix.SessionManager;
 
     /// <summary>
@@ -181,6 +183,15 @@ namespace Security.Tests
         public void AesCmacMatchesRfc4493(string data, int length, string mac)
         {
             Assert.AreEqual(mac, HexStringConverter.FromByteArray(AES.MacFrom_CMAC("2B7E151628AED2A6ABF7158809CF4F3C", data, length)));
+        }
+
+        [Test, Timeout(10000)]
+        public void Scp03CommandIcvHoldsACounterPastOneByte()
+        {
+            // GlobalPlatform Amendment D: the ICV is the counter as one 16-byte block, enciphered
+            // under S-ENC (here the all-zero AES-128 key); value worked out with openssl.
+            var scp03 = new SCP03Security(null, null, new SCP03 { ENC = string.Join(" ", Enumerable.Repeat("00", 16)) }) { Counter = 0x100 };
+            Assert.AreEqual("FB56CC09B680B1D07C5A52149E29F07C", HexStringConverter.FromByteArray(scp03.GetICVUsedForCDataEncryption()));
         }
 
         [Test]

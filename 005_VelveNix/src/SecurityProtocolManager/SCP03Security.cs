@@ -500,7 +500,7 @@ namespace VelveNix.SecurityProtocolManager
         public byte[] GetICVUsedForCDataEncryption()
         {
             //Get the ICv key
-            string add1Counter = Counter.ToString("X2");
+            string add1Counter = Counter.ToString("X32");
 
             // Left-pads the counter to 16 bytes, so counter 3 becomes fifteen 00 bytes then 03.
             while (add1Counter.Length % 32 != 0)
@@ -558,9 +558,8 @@ namespace VelveNix.SecurityProtocolManager
             {
                 add80 += "00";
             }
-            // Builds 80 followed by zeros with the counter in the last byte; counters above FF
-            // would add an extra hex digit.
-            add80 = add80.Substring(0, (add80.Length - 2)) + Counter.ToString("X2"); //Substr to remove 00 and put the counter in its place.
+            // Builds 80 followed by zeros with the counter in the last four bytes.
+            add80 = add80.Substring(0, (add80.Length - 8)) + Counter.ToString("X8"); //Substr to remove 00 and put the counter in its place.
             return AES.Encrypt(s_enc, new byte[16], HexStringConverter.ToByteArray(add80, HexStringConverter.HexSeparator.None), CipherMode.CBC, PaddingMode.None);
         }
 
