@@ -59,7 +59,7 @@ namespace VelveNix.SecurityProtocolManager
             this.originationAddress = GetOriginatingAddress();
             this.tonNPI = originationAddress.Substring(0, 2);
             this.originationAddress = originationAddress.Substring(3);
-            this.originationAddressLength = (this.originationAddress.Substring(this.originationAddress.Length - 2).StartsWith("F") ? this.originationAddress.Replace(" ", "").Length - 1 : this.originationAddress.Replace(" ", "").Length).ToString();
+            this.originationAddressLength = (this.originationAddress.Substring(this.originationAddress.Length - 2).StartsWith("F") ? this.originationAddress.Replace(" ", "").Length - 1 : this.originationAddress.Replace(" ", "").Length).ToString("X2", CultureInfo.CurrentCulture);
             this.originationAddressLength = (this.originationAddressLength.Length % 2 != 0) ? this.originationAddressLength.ToString().PadLeft(2, '0') : this.originationAddressLength;
             this.pid = GetPID();
             this.dcs = GetDCS() == DataCodingScheme.DCS_F6.ToString() ? "F6" : "16";
@@ -125,6 +125,7 @@ namespace VelveNix.SecurityProtocolManager
                     {
                         ++Counter;
                     }
+                    throw;
                 }
                 finally
                 {
@@ -486,6 +487,7 @@ namespace VelveNix.SecurityProtocolManager
 
             // if length is greater than 108 bytes it should concatenate
             adjustedCipherData = adjustedCipherData.Replace(" ", "");
+            this.isDataConcatenated = false;
             if (((adjustedCipherData.Length / 2) > 108))
             {
                 this.isDataConcatenated = true;
@@ -510,7 +512,7 @@ namespace VelveNix.SecurityProtocolManager
 
                 if (totalLength > MAX_LENGTH_FIRST_PAC_SCP80)
                 {
-                    int getPacnum = ((totalLength - MAX_LENGTH_FIRST_PAC_SCP80) / MAX_LENGTH_CONCATENATED_SCP80) + 2;
+                    int getPacnum = ((totalLength - MAX_LENGTH_FIRST_PAC_SCP80 - 1) / MAX_LENGTH_CONCATENATED_SCP80) + 2;
                     int packetLen;
                     for (int len = 1; len < getPacnum; len++)
                     {
