@@ -63,8 +63,8 @@ namespace VelveNix.SecurityProtocolManager
             ApduCommand command = sendAdministrativeSessionCommand(ref response);
 
             // A 91xx status means the card has a proactive command pending; Sw2 gives its length
-            // for the FETCH. Without it the handshake is never started and the method still
-            // returns true.
+            // for the FETCH. Without it the handshake is never started and the method returns
+            // false.
             if (response.Sw1_Equals(0x91))
             {
                 command = CommandBuilder.GetFetchCommand(response.Sw2);
@@ -75,6 +75,10 @@ namespace VelveNix.SecurityProtocolManager
                 handShakeObj = new HandshakeProcess(configuration.PSKTLSKey, bufferSize, configuration.ChannelID, configuration.CipherSuites);
                 handShakeObj.StartHandshakeProcess(response, cardIo);
 
+            }
+            else
+            {
+                return false;
             }
             return true;
         }
@@ -699,7 +703,7 @@ namespace VelveNix.SecurityProtocolManager
             {
                 temp = "04" + HexStringConverter.GetHexString(configuration.Password);
 
-                // Login and password both use tag 8D. Password is placed before login in the
+                // Login and password both use tag 8D. Login is placed before password in the
                 // concatenation below.
                 password = "8D" + HexStringConverter.GetLengthAsRequired(temp, 1, "WithExpandedLength") + temp;
             }
@@ -737,7 +741,7 @@ namespace VelveNix.SecurityProtocolManager
             #endregion
 
 
-            temp = bearerDescriptionTlv + bufferSize + netWorkAccessName + password + userlogin + transportLayerTlv + otherAddress;
+            temp = bearerDescriptionTlv + bufferSize + netWorkAccessName + userlogin + password + transportLayerTlv + otherAddress;
 
             if (temp.Length > 0)
             {
