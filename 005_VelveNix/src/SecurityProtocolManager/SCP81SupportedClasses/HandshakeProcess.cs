@@ -232,14 +232,15 @@ namespace VelveNix.SecurityProtocolManager.SCP81SupportedClasses
                             {
                                 // Each Receive Data command sets how many bytes to return; the hex
                                 // string is cut at twice that count.
-                                dataEcho = totalDataToBeSend.Substring(0, util.lengthInRecieveCommand * 2);
-                                totalDataToBeSend = totalDataToBeSend.Substring(util.lengthInRecieveCommand * 2);
+                                int takeLength = Math.Min(util.lengthInRecieveCommand, dataLength);
+                                dataEcho = totalDataToBeSend.Substring(0, takeLength * 2);
+                                totalDataToBeSend = totalDataToBeSend.Substring(takeLength * 2);
                                 // Each chunk is wrapped in a 36 channel data object with its
                                 // length before it is echoed in the terminal response.
                                 dataEcho = "36" + HexStringConverter.GetLengthAsRequired(dataEcho, 0, "WithProactiveLength") + dataEcho;
                                 // Example: a buffer of 500 and Receive Data asking 237 gives 263
                                 // left, then 26; the final take ends the pass.
-                                dataLength = dataLength >= util.lengthInRecieveCommand ? dataLength - util.lengthInRecieveCommand : dataLength;
+                                dataLength -= takeLength;
                                 if (dataLength == 0)
                                 {
                                     // 370100 tells the card nothing more is left in this pass;
