@@ -318,8 +318,7 @@ namespace VelveNix.SecurityProtocolManager.SCP81SupportedClasses
                             { throw new VelveNixException("Handshake Protocol is not present in this command!"); }
                             allDataCombined = allDataCombined.Substring(2);
                             // The record-layer version is checked first. The handshake body's
-                            // version is checked again at 292, but that check still reads
-                            // Constants.TlsVersionHex rather than tlsVersion2.
+                            // version is then checked and becomes the negotiated version.
                             Constants.TlsVersionHex = allDataCombined.Substring(0, 4);
                             VerifyTlsVersion();
                             //Early start =5 (2 for rec.type/tag + 4 for tlsVersion)
@@ -340,6 +339,7 @@ namespace VelveNix.SecurityProtocolManager.SCP81SupportedClasses
                             handshakeMsgLength = allDataCombined.Substring(0, 6);
                             allDataCombined = allDataCombined.Substring(6);
                             tlsVersion2 = allDataCombined.Substring(0, 4);
+                            Constants.TlsVersionHex = tlsVersion2;
                             VerifyTlsVersion();
                             allDataCombined = allDataCombined.Substring(4);
                             // The client random is 32 bytes, which is 64 hex characters.
@@ -363,15 +363,20 @@ namespace VelveNix.SecurityProtocolManager.SCP81SupportedClasses
                             allDataCombined = allDataCombined.Substring(2);
                             compressionMethod = allDataCombined.Substring(0, 2);
                             allDataCombined = allDataCombined.Substring(2);
-                            extensionMsgLength = allDataCombined.Substring(0, 4);
-                            allDataCombined = allDataCombined.Substring(4);
-                            extentionType = allDataCombined.Substring(0, 4);
-                            allDataCombined = allDataCombined.Substring(4);
-                            extensionDataLength = allDataCombined.Substring(0, 4);
-                            allDataCombined = allDataCombined.Substring(4);
-                            // Everything that remains is taken as a single extension. Only one
-                            // extension is kept and echoed back in the Server Hello.
-                            extensionData = allDataCombined;
+                            if (allDataCombined.Length > 0)
+                            {
+                                extensionMsgLength = allDataCombined.Substring(0, 4);
+                                allDataCombined = allDataCombined.Substring(4);
+                                extentionType = allDataCombined.Substring(0, 4);
+                                allDataCombined = allDataCombined.Substring(4);
+                                extensionDataLength = allDataCombined.Substring(0, 4);
+                                allDataCombined = allDataCombined.Substring(4);
+                                // Everything that remains is taken as a single extension. Only one
+                                // extension is kept and echoed back in the Server Hello.
+                                extensionData = allDataCombined;
+                            }
+                            else
+                            { extensionMsgLength = extentionType = extensionDataLength = extensionData = string.Empty; }
                             allDataCombined = "";
                             // The server picks the first checked suite from the settings that the
                             // card also offered, so the order in the settings window sets the
