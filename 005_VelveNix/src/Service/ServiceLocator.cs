@@ -81,7 +81,7 @@ namespace VelveNix.Service
             List<string> _TLVList = new List<string>();
             dataToBeParse = dataToBeParse.Trim();
             dataToBeParse = dataToBeParse.Substring(4, 2).Equals("81") ? dataToBeParse.Substring(8) : dataToBeParse.Substring(6);
-            while (dataToBeParse.Length > 0)
+            while (dataToBeParse.Length >= 4)
             {
                 // An 81 length prefix means one more length byte follows. Example: "018103AABBCC"
                 // has a 6-character header with length 3, so 12 characters are taken.
