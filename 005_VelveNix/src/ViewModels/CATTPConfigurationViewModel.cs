@@ -356,6 +356,10 @@ namespace VelveNix.ViewModels
                 // to a stored entry and Delete is disabled. Because the value is null, the fields
                 // are not overwritten here.
                 SelectedKeyset = null;
+                bool mainUiChange = mainWindowViewModel.IsUiChange;
+                bool cattpUiChange = CATTPVM.IsUiChange;
+                bool scp80UiChange = CATTPVM.SCP80VM.IsUiChange;
+                bool otaScp80UiChange = CATTPVM.OTA_SCP80VM.IsUiChange;
                 CATTPConfigurationManager _cattpConfiguration = new CATTPConfigurationManager();
                 try
                 {
@@ -479,13 +483,13 @@ namespace VelveNix.ViewModels
                 }
                 catch (SerializeDeserializeException ex)
                 {
-                    // After a bad file the dirty flags are reset as well. The fields may hold
-                    // values left from before the import.
+                    // After a bad file the dirty flags are put back to their values from before
+                    // the import. The fields may hold values left from before the import.
                     ServiceLocator.ShowError("Some problem occured in importing the Configuration file" + Environment.NewLine + "File is not in correct format.");
-                    mainWindowViewModel.IsUiChange = false;
-                    CATTPVM.IsUiChange = false;
-                    CATTPVM.SCP80VM.IsUiChange = false;
-                    CATTPVM.OTA_SCP80VM.IsUiChange = false;
+                    mainWindowViewModel.IsUiChange = mainUiChange;
+                    CATTPVM.IsUiChange = cattpUiChange;
+                    CATTPVM.SCP80VM.IsUiChange = scp80UiChange;
+                    CATTPVM.OTA_SCP80VM.IsUiChange = otaScp80UiChange;
                 }
             }
         }

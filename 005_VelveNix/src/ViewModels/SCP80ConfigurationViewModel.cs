@@ -261,10 +261,9 @@ namespace VelveNix.ViewModels
                 }
                 catch (SerializeDeserializeException ex)
                 {
-                    // A failed import can leave some fields already assigned. The flags are still
-                    // cleared so leaving the screen does not prompt.
+                    // The file is read before any field is assigned, so the keyset keeps its
+                    // unsaved-edit flag.
                     mainWindowViewModel.IsUiChange = false;
-                    mSCP80VM.IsUiChange = false;
                     ServiceLocator.ShowError("Some problem occured in importing the Configuration file" + Environment.NewLine + "File is not in correct format.");
                 }
             }
