@@ -1470,7 +1470,7 @@ namespace VelveNix.ViewModels
                     // The applet's current associated domain is looked up by its space-free AID.
                     // An AID that is not a key gives an empty string, so no domain is left out of
                     // the target list.
-                    string AssoiactedID = SecurityDomaindetail.ContainsKey(AppletID) ? SecurityDomaindetail[AppletID][GetStatusCommandTags.AssociateSecurityDomain] : "";
+                    string AssoiactedID = SecurityDomaindetail.ContainsKey(AppletID) && SecurityDomaindetail[AppletID].ContainsKey(GetStatusCommandTags.AssociateSecurityDomain) ? SecurityDomaindetail[AppletID][GetStatusCommandTags.AssociateSecurityDomain] : "";
                     // Targets are the security domains other than the one the item is already
                     // associated with.
                     var sdList = (((this.cardItems.AsEnumerable().Where(x => x.Type == CardItemType.SecurityDomain))
@@ -1496,6 +1496,11 @@ namespace VelveNix.ViewModels
                     if (this.tokenValue == null)
                     {
                         this.tokenValue = "00";
+                    }
+
+                    if (sdAID == null)
+                    {
+                        return;
                     }
 
                     // The domain AID, token and item AID are all passed without spaces, and the
