@@ -180,17 +180,17 @@ namespace VelveNix.ViewModels
             m_Policy_Restricted_Application = AppletObj.Policy_Restricted_Application;
             // These keys hold the last accepted contactless values. DoContactlessConfigurations
             // writes them back on cancel, so every key read there must be added here.
-            ContactlessConfigurationsDictionary.Add("ContactlessProtocolParameters", "");
-            ContactlessConfigurationsDictionary.Add("UserInteractionParameters", "");
-            ContactlessConfigurationsDictionary.Add("ReaderModeParameters", "");
-            ContactlessConfigurationsDictionary.Add("ContactlessProtocolParametersData", "");
-            ContactlessConfigurationsDictionary.Add("ContactlessProtocolParametersProfileStructure", "");
-            ContactlessConfigurationsDictionary.Add("ProtocolParameterTypeA", "");
-            ContactlessConfigurationsDictionary.Add("ProtocolParameterTypeB", "");
-            ContactlessConfigurationsDictionary.Add("UserInteractionParametersData", "");
-            ContactlessConfigurationsDictionary.Add("Group_Authorization_List", "");
-            ContactlessConfigurationsDictionary.Add("CREL_List", "");
-            ContactlessConfigurationsDictionary.Add("Policy_Restricted_Application", "");
+            ContactlessConfigurationsDictionary.Add("ContactlessProtocolParameters", m_ContactlessProtocolParameters);
+            ContactlessConfigurationsDictionary.Add("UserInteractionParameters", m_UserInteractionParameters);
+            ContactlessConfigurationsDictionary.Add("ReaderModeParameters", m_ReaderModeParameters);
+            ContactlessConfigurationsDictionary.Add("ContactlessProtocolParametersData", m_ContactlessProtocolParametersData);
+            ContactlessConfigurationsDictionary.Add("ContactlessProtocolParametersProfileStructure", m_ContactlessProtocolParametersProfileStructure);
+            ContactlessConfigurationsDictionary.Add("ProtocolParameterTypeA", m_ProtocolParameterTypeA);
+            ContactlessConfigurationsDictionary.Add("ProtocolParameterTypeB", m_ProtocolParameterTypeB);
+            ContactlessConfigurationsDictionary.Add("UserInteractionParametersData", m_UserInteractionParametersData);
+            ContactlessConfigurationsDictionary.Add("Group_Authorization_List", m_Group_Authorization_List);
+            ContactlessConfigurationsDictionary.Add("CREL_List", m_CREL_List);
+            ContactlessConfigurationsDictionary.Add("Policy_Restricted_Application", m_Policy_Restricted_Application);
             ContactlessItems = AppletObj.ContactlessItems;
             SelectedRadioButton = AppletObj.RadioButtonContent;
         }
