@@ -128,9 +128,9 @@ namespace VelveNix.ViewModels
                     SelectedSCP03Keyset = temp;
             }
 
-            // This fixed challenge is applied on every load. Its setter also writes it back to the
-            // tree item, replacing any value stored there.
-            Init_HostChallenege = "0102030405060708";
+            // The item's saved challenge is used; a fixed challenge is applied only when none is
+            // stored. Its setter also writes the value back to the tree item.
+            Init_HostChallenege = string.IsNullOrEmpty(loaderItemSecurityProtocol.Init_HostChallenege) ? "0102030405060708" : loaderItemSecurityProtocol.Init_HostChallenege;
             Seq_counter = loaderItemSecurityProtocol.Seq_counter;
 
             // Under a communication protocol parent, tunnelling is always on. The IsTurnelling
