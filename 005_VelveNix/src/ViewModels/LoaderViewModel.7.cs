@@ -665,6 +665,7 @@ namespace VelveNix.ViewModels
                 saveFileName = FileName;
             }
 
+            XmlTextWriter textWriter = null;
             try
             {
                 // An empty target path ends the save without writing.
@@ -674,7 +675,7 @@ namespace VelveNix.ViewModels
                 }
 
                 // A null encoding writes the document without an encoding declaration.
-                XmlTextWriter textWriter = new XmlTextWriter(saveFileName, null);
+                textWriter = new XmlTextWriter(saveFileName, null);
 
                 textWriter.WriteStartDocument();
                 textWriter.Formatting = Formatting.Indented;
@@ -685,6 +686,7 @@ namespace VelveNix.ViewModels
                 Exportreecontent(textWriter, LoaderItems);
                 textWriter.WriteEndDocument();
                 textWriter.Close();
+                textWriter = null;
 
                 mainWindowViewModel.LoaderFileName = FileName;
 
@@ -702,6 +704,10 @@ namespace VelveNix.ViewModels
             }
             finally
             {
+                if (textWriter != null)
+                {
+                    textWriter.Close();
+                }
 
                 // The title is refreshed after success or failure, so it always shows the current
                 // FileName.
