@@ -167,6 +167,16 @@ namespace VelveNix.ViewModels
                             Service.ServiceLocator.ShowError(ex.Message, Application.Current.MainWindow);
                         }));
                     }
+                    catch (Exception ex)
+                    {
+                        logger.AddLog(ex.Message);
+                        Application.Current.Dispatcher.Invoke(DispatcherPriority.Background, new Action(() =>
+                        {
+                            ProgressBarVisibility = System.Windows.Visibility.Collapsed;
+                            Mouse.OverrideCursor = null;
+                            Service.ServiceLocator.ShowError(ex.Message, Application.Current.MainWindow);
+                        }));
+                    }
                     finally
                     {
                         // Restores the buttons, menu, progress bar and cursor on every exit path,
@@ -181,8 +191,7 @@ namespace VelveNix.ViewModels
                         }));
                     }
 
-                    // Reached only when the try block completes or one of the two listed
-                    // exceptions was caught.
+                    // Reached when the try block completes or any exception was caught.
                     SubscribeLoaderExecutionEvents(loaderExecution, false);
                     loaderExecution = null;
                 });
