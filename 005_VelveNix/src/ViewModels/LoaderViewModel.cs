@@ -290,11 +290,10 @@ namespace VelveNix.ViewModels
                 // Walks the hex string two characters per byte. Index 4 is the third byte; the
                 // byte just before the index (countAccess - 2) is read as the access domain length
                 // or value for the mechanism byte at countAccess.
-                while (item.AccessApplication != null && countAccess < item.AccessApplication.Length)
+                while (item.AccessApplication != null && countAccess + 2 <= item.AccessApplication.Length)
                 {
-                    // Substring throws ArgumentOutOfRangeException when fewer than two characters
-                    // remain from countAccess. An odd-length string, or a length byte that jumps
-                    // past the end by one character, reaches this case.
+                    // The loop condition ensures at least two characters remain from countAccess,
+                    // so a trailing single character is not read as a byte.
                     UiccAccessMechanism = item.AccessApplication.Substring(countAccess, 2);
                     switch (UiccAccessMechanism)
                     {
@@ -302,7 +301,7 @@ namespace VelveNix.ViewModels
                         case "80":
                         case "FF":
                             //Checking the  Access Domain value 00 - 04,FF for Access parameter
-                            if (HexStringConverter.HexStringToDecimal(item.AccessApplication.Substring(countAccess - 2, 2)) > 4)
+                            if (item.AccessApplication.Substring(countAccess - 2, 2) != "FF" && HexStringConverter.HexStringToDecimal(item.AccessApplication.Substring(countAccess - 2, 2)) > 4)
                             {
                                 // On failure the field is cleared and true is returned. A true
                                 // result means "invalid and reset", not "valid".
@@ -351,7 +350,7 @@ namespace VelveNix.ViewModels
                 // Same walk as above, applied to the admin parameter with its own index, so a
                 // failure in one field never moves the other's position. The admin loop runs only
                 // if the access loop finished without returning.
-                while (item.AdminAccessApplication != null && countAdminAccess < item.AdminAccessApplication.Length)
+                while (item.AdminAccessApplication != null && countAdminAccess + 2 <= item.AdminAccessApplication.Length)
                 {
                     UiccAccessMechanism = item.AdminAccessApplication.Substring(countAdminAccess, 2);
                     switch (UiccAccessMechanism)
@@ -360,7 +359,7 @@ namespace VelveNix.ViewModels
                         case "80":
                         case "FF":
                             //Checking the  Access Domain value 00 - 04,FF for Admin Access parameter
-                            if (HexStringConverter.HexStringToDecimal(item.AdminAccessApplication.Substring(countAdminAccess - 2, 2)) > 4)
+                            if (item.AdminAccessApplication.Substring(countAdminAccess - 2, 2) != "FF" && HexStringConverter.HexStringToDecimal(item.AdminAccessApplication.Substring(countAdminAccess - 2, 2)) > 4)
                             {
                                 ServiceLocator.ShowWarning("Access Domain value for Admin Access Application Parameters is incorrect.\nPlease enter appropriate value.", null);
                                 item.AdminAccessApplication = string.Empty;
