@@ -28,7 +28,7 @@ namespace VelveNix.Views
 
             if (dataGrid != null)
             {
-                if (dataGrid.CurrentCell.Column.DisplayIndex == 1)
+                if (dataGrid.CurrentCell.Column != null && dataGrid.CurrentCell.Column.DisplayIndex == 1)
                 {                   
                     // Numpad key names such as "NumPad5" fail the hex pattern, so these keys are
                     // let through separately.
@@ -42,7 +42,7 @@ namespace VelveNix.Views
                     {
                         string text = (string)System.Windows.Clipboard.GetDataObject().GetData(DataFormats.Text);
                         // Upper-casing and stripping spaces lets "0a 1b" pass as "0A1B". This only
-                        // validates the clipboard text; the grid still performs its own paste.
+                        // validates the clipboard text; valid text is inserted in its cleaned form.
                         text = (text ?? string.Empty).ToUpper().Replace(" ", "");
                         if (!regex.IsMatch(text))
                         {
@@ -52,9 +52,15 @@ namespace VelveNix.Views
                             // text.
                             e.Handled = true;
                         }
+                        else if (GetGridCellTextObject() != null)
+                        {
+                            MenuItem_Paste(this, null);
+                            e.Handled = true;
+                        }
                     }
                     else if (!regex.IsMatch(e.Key.ToString()) && e.Key != Key.Left && e.Key != Key.Right && e.Key != Key.Back && e.Key != Key.Delete && e.Key != Key.Home && e.Key != Key.End && !key && e.Key != Key.Tab
-                            || e.Key == Key.Add)//Restricted characters
+                            || e.Key == Key.Add
+                            || ((Keyboard.Modifiers & ModifierKeys.Shift) == ModifierKeys.Shift && e.Key >= Key.D0 && e.Key <= Key.D9))//Restricted characters
                     {
                         // Key names are tested against the hex pattern, so "A" to "F" and the
                         // digit keys "D0" to "D9" pass. "Add" also spells valid hex, so it is
@@ -117,6 +123,10 @@ namespace VelveNix.Views
         {
             // Reads the second selected cell, which lines up with the identifier column
             // (DisplayIndex 1) when a whole row is selected.
+            if (DRAddJarFIle.SelectedCells.Count < 2)
+            {
+                return null;
+            }
             var currentCell = DRAddJarFIle.SelectedCells[1];
             if (currentCell != null)
             {
