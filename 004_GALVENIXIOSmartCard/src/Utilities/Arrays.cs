@@ -34,28 +34,28 @@ namespace GALVENIX.IO.SmartCard.Utilities
 			{
                 throw new System.ArgumentException("ArraysElementsOfTheArrayMustBeValueTypes");
 			}
-			Array array2 = Array.CreateInstance(type, length);
-			int num = index;
-			int num2 = 0;
-			while (num < index + length)
+			Array subArray = Array.CreateInstance(type, length);
+			int sourceIndex = index;
+			int targetIndex = 0;
+			while (sourceIndex < index + length)
 			{
 				// Value-type elements are copied directly; cloneable reference elements are cloned.
 				if (type.IsValueType)
 				{
-					array2.SetValue(array.GetValue(num), num2);
+					subArray.SetValue(array.GetValue(sourceIndex), targetIndex);
 				}
 				else
 				{
-					object value = array.GetValue(num);
+					object value = array.GetValue(sourceIndex);
 					if (value != null)
 					{
-						array2.SetValue(((ICloneable)value).Clone(), num2);
+						subArray.SetValue(((ICloneable)value).Clone(), targetIndex);
 					}
 				}
-				num++;
-				num2++;
+				sourceIndex++;
+				targetIndex++;
 			}
-			return array2;
+			return subArray;
 		}
 
 		/// <summary>
