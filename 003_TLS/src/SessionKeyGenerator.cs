@@ -6,10 +6,8 @@ using javax.crypto;
 using javax.crypto.spec;
 using System;
 using System.Runtime.CompilerServices;
-using Utilities = TLS.Utilities;
 using global::IKVM.Attributes;
 using global::IKVM.Runtime;
-using SessionKeyGenerator = global::TLS.SessionKeyGenerator;
 namespace TLS
 {
     /// <summary>
@@ -30,17 +28,17 @@ namespace TLS
             // MD5_secret, SHA1_secret and seed read on the next lines.
             base.Secret_Split(secretData);
             seed_genrator(label, input1, input2);
-            string text = computePRF_SHA1(seed, MD5_secret, "HmacMD5", len);
-            string text2 = computePRF_SHA1(seed, SHA1_secret, hamcAlgoType, len);
-            byte[] array = hexStringToByteArray(text2);
-            byte[] array2 = hexStringToByteArray(text);
+            string md5Output = computePRF_SHA1(seed, MD5_secret, "HmacMD5", len);
+            string sha1Output = computePRF_SHA1(seed, SHA1_secret, hamcAlgoType, len);
+            byte[] sha1Bytes = hexStringToByteArray(sha1Output);
+            byte[] md5Bytes = hexStringToByteArray(md5Output);
             // The two PRF streams are XORed byte by byte, so each hex result must decode to at
             // least len bytes. For example, len 48 needs 96 hex characters from each stream.
-            byte[] array3 = new byte[len];
+            byte[] output = new byte[len];
             for (int i = 0; i < len; i++) {
-                array3[i] = (byte)(array[i] ^ array2[i]);
+                output[i] = (byte)(sha1Bytes[i] ^ md5Bytes[i]);
             }
-            return toHexString(array3).ToUpper();
+            return toHexString(output).ToUpper();
         }
 
         [LineNumberTable(new byte[] {
@@ -52,18 +50,18 @@ namespace TLS
             // key, server write key, client IV, server IV. Lengths are in bytes, so each hex slice
             // is twice as long. With 20, 16 and 16 byte lengths, the first slice starts at 0, the
             // second at 40 and the first write key at 80.
-            int num = 0;
-            clientMAC = hexData.Substring(num, MAC_KEY_LENGTH * 2);
-            num += MAC_KEY_LENGTH * 2;
-            serverMac = hexData.Substring(num, MAC_KEY_LENGTH * 2);
-            num += MAC_KEY_LENGTH * 2;
-            clientWriteKey = hexData.Substring(num, ENC_KEY_LENGTH * 2);
-            num += ENC_KEY_LENGTH * 2;
-            serverWriteKey = hexData.Substring(num, ENC_KEY_LENGTH * 2);
-            num += ENC_KEY_LENGTH * 2;
-            cLientIv = hexData.Substring(num, IV_LENGTH * 2);
-            num += IV_LENGTH * 2;
-            serverIv = hexData.Substring(num, IV_LENGTH * 2);
+            int offset = 0;
+            clientMAC = hexData.Substring(offset, MAC_KEY_LENGTH * 2);
+            offset += MAC_KEY_LENGTH * 2;
+            serverMac = hexData.Substring(offset, MAC_KEY_LENGTH * 2);
+            offset += MAC_KEY_LENGTH * 2;
+            clientWriteKey = hexData.Substring(offset, ENC_KEY_LENGTH * 2);
+            offset += ENC_KEY_LENGTH * 2;
+            serverWriteKey = hexData.Substring(offset, ENC_KEY_LENGTH * 2);
+            offset += ENC_KEY_LENGTH * 2;
+            cLientIv = hexData.Substring(offset, IV_LENGTH * 2);
+            offset += IV_LENGTH * 2;
+            serverIv = hexData.Substring(offset, IV_LENGTH * 2);
             this.setKeysType(Utilities.isClientToServer);
         }
 
@@ -73,17 +71,17 @@ namespace TLS
         122, 98, 142, 146, 109, 153, 146, 148})]
         [MethodImpl(MethodImplOptions.NoInlining)]
         public virtual string GetPrf(string handshakeMsg) {
-            string text = null;
+            string prf = null;
             // The handshake hash uses hashAlgoType for both branches. The SHA1 branch also adds an
             // MD5 hash and asks for 12 bytes of verify data.
-            string text2 = calculateHash(hashAlgoType, handshakeMsg);
+            string handshakeHash = calculateHash(hashAlgoType, handshakeMsg);
             if (hamcAlgoType.Equals("HmacSHA1")) {
-                string text3 = calculateHash("MD5", handshakeMsg);
-                text = executeEncryptionSteps(masterSecret, lableToBeUse, text3, text2, 12);
+                string md5HandshakeHash = calculateHash("MD5", handshakeMsg);
+                prf = executeEncryptionSteps(masterSecret, lableToBeUse, md5HandshakeHash, handshakeHash, 12);
             } else if (hamcAlgoType.Equals("HmacSHA256")) {
-                text = computePRF_SHA256(masterSecret, lableToBeUse, text2);
+                prf = computePRF_SHA256(masterSecret, lableToBeUse, handshakeHash);
             }
-            return text;
+            return prf;
         }
 
         [Throws(new string[] {
@@ -92,19 +90,18 @@ namespace TLS
         160, 83, 98, 156, 104, 109, 143, 151})]
         [MethodImpl(MethodImplOptions.NoInlining)]
         public virtual string applyDigitalSignature(string dataToBeEncrypt) {
-            string text = dataToBeEncrypt;
             // The sequence number is prepended to the data before the MAC is computed. The prefix
             // is also kept in the text that is returned.
-            text = new StringBuilder(java.lang.String.valueOf((object)getSequenceNumberBytes())).append(text).toString();
-            byte[] key = hexStringToByteArray(text);
+            string sequencedData = new StringBuilder(java.lang.String.valueOf(getSequenceNumberBytes())).append(dataToBeEncrypt).toString();
+            byte[] data = hexStringToByteArray(sequencedData);
             // The hex data is passed first and the MAC key second, so their order follows
             // calculateRFC2104HMAC's parameters.
-            byte[] key2 = hexStringToByteArray(macToBeUse);
-            string text2 = calculateRFC2104HMAC(key, key2, finalMacType);
-            text2 = new StringBuilder(java.lang.String.valueOf((object)text)).append(text2).toString();
+            byte[] macKey = hexStringToByteArray(macToBeUse);
+            string mac = calculateRFC2104HMAC(data, macKey, finalMacType);
+            mac = new StringBuilder(java.lang.String.valueOf(sequencedData)).append(mac).toString();
             // The first 26 hex characters are dropped from the returned string, which is 13 bytes.
             // The MAC itself is still computed over the whole prefixed text.
-            return text2.Substring(26).ToUpper();
+            return mac.Substring(26).ToUpper();
         }
 
         [Throws(new string[] {
@@ -112,7 +109,7 @@ namespace TLS
         [LineNumberTable(new byte[] {
         159, 176, 232, 72, 235, 69})]
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public SessionKeyGenerator(string protocolVersion, string finalizedChiperSuite, string communicationWay) : base() {
+        public SessionKeyGenerator(string protocolVersion, string finalizedChiperSuite, string communicationWay) {
             setMacAndAlgoDetails(protocolVersion, finalizedChiperSuite, communicationWay);
         }
 
@@ -124,40 +121,40 @@ namespace TLS
         117, 142, 185, 103})]
         [MethodImpl(MethodImplOptions.NoInlining)]
         public virtual string Master_Key_Genration(string clientRandom, string serverRandom, string pskTlsKey) {
-            string text = null;
+            string keyBlock = null;
             // This allocation is replaced by the decoded key on the next lines. Its only use is to
-            // size array2 from the hex length, for example 32 hex characters give 16 bytes and a
+            // size premasterSecret from the hex length, for example 32 hex characters give 16 bytes and a
             // 36-byte premaster secret.
-            byte[] array = new byte[pskTlsKey.Length / 2];
-            byte[] array2 = new byte[array.Length * 2 + 4];
-            array = hexStringToByteArray(pskTlsKey);
+            byte[] pskKey = new byte[pskTlsKey.Length / 2];
+            byte[] premasterSecret = new byte[pskKey.Length * 2 + 4];
+            pskKey = hexStringToByteArray(pskTlsKey);
             // This builds the PSK premaster secret: a two-byte length N, then N zero bytes, then
             // the same length again, then the key. Each length uses only its low byte, so keys of
             // 256 bytes or more would be encoded wrongly.
-            array2[0] = 0;
-            array2[1] = (byte)array.Length;
-            array2[array.Length + 2] = 0;
-            array2[array.Length + 3] = (byte)array.Length;
-            for (int i = 0; i < array.Length; i++) {
-                array2[i + 2] = 0;
-                array2[array.Length + 4 + i] = array[i];
+            premasterSecret[0] = 0;
+            premasterSecret[1] = (byte)pskKey.Length;
+            premasterSecret[pskKey.Length + 2] = 0;
+            premasterSecret[pskKey.Length + 3] = (byte)pskKey.Length;
+            for (int i = 0; i < pskKey.Length; i++) {
+                premasterSecret[i + 2] = 0;
+                premasterSecret[pskKey.Length + 4 + i] = pskKey[i];
             }
             if (hamcAlgoType.Equals("HmacSHA1")) {
                 // Master secret derivation seeds with client random then server random. Key
                 // expansion reverses the order to server then client, and swapping either order
                 // changes every derived key.
-                string text2 = executeEncryptionSteps(array2, "master secret", clientRandom, serverRandom, 48);
-                this.masterSecret = hexStringToByteArray(text2);
-                text = executeEncryptionSteps(masterSecret, "key expansion", serverRandom, clientRandom, 104);
+                string masterSecretHex = executeEncryptionSteps(premasterSecret, "master secret", clientRandom, serverRandom, 48);
+                this.masterSecret = hexStringToByteArray(masterSecretHex);
+                keyBlock = executeEncryptionSteps(masterSecret, "key expansion", serverRandom, clientRandom, 104);
             } else if (hamcAlgoType.Equals("HmacSHA256")) {
-                string text3 = computePRF_SHA256(array2, "master secret", new StringBuilder().append(clientRandom).append(serverRandom).toString());
-                this.masterSecret = hexStringToByteArray(text3);
-                text = computePRF_SHA256(masterSecret, "key expansion", new StringBuilder().append(serverRandom).append(clientRandom).toString());
+                string masterSecretHex = computePRF_SHA256(premasterSecret, "master secret", new StringBuilder().append(clientRandom).append(serverRandom).toString());
+                this.masterSecret = hexStringToByteArray(masterSecretHex);
+                keyBlock = computePRF_SHA256(masterSecret, "key expansion", new StringBuilder().append(serverRandom).append(clientRandom).toString());
             }
-            // If hamcAlgoType matches neither branch, text stays null and setSessionKeyData then
+            // If hamcAlgoType matches neither branch, keyBlock stays null and setSessionKeyData then
             // fails on the Substring call.
-            this.setSessionKeyData(text);
-            return text;
+            this.setSessionKeyData(keyBlock);
+            return keyBlock;
         }
 
         [Throws(new string[] {
@@ -166,8 +163,8 @@ namespace TLS
         103, 98, 136, 151})]
         [MethodImpl(MethodImplOptions.NoInlining)]
         public virtual string GetFinshedMsg(string handshakeMsg, string dataAppendWithPrf) {
-            string text = GetPrf(handshakeMsg);
-            string dataToBeEncrypt = new StringBuilder(java.lang.String.valueOf((object)dataAppendWithPrf)).append(text).toString();
+            string prf = GetPrf(handshakeMsg);
+            string dataToBeEncrypt = new StringBuilder(java.lang.String.valueOf(dataAppendWithPrf)).append(prf).toString();
             return applyDigitalSignature(dataToBeEncrypt);
         }
 

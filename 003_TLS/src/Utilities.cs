@@ -37,13 +37,13 @@ namespace TLS {
      
      [LineNumberTable(new byte[] {160, 66, 141, 136, 141, 134})]
      [MethodImpl(MethodImplOptions.NoInlining)]
-     private void setCommunicationMode(string a) {
+     private void setCommunicationMode(string communicationMode) {
        // The direction flag is static, so it is shared by every Utilities instance. Any string
        // other than the two recognised values leaves the previous direction unchanged.
-       if (String.instancehelper_equals(a, (object) "ClientToServer")) {
+       if (String.instancehelper_equals(communicationMode, "ClientToServer")) {
          TLS.Utilities.isClientToServer = true;
        } else {
-         if (!String.instancehelper_equals(a, (object) "ServerToClient")) {
+         if (!String.instancehelper_equals(communicationMode, "ServerToClient")) {
            return;
          }
          TLS.Utilities.isClientToServer = false;
@@ -52,49 +52,42 @@ namespace TLS {
 
      [LineNumberTable(new byte[] {160, 82, 102, 142, 28, 200})]
      [MethodImpl(MethodImplOptions.NoInlining)]
-     internal virtual string toHexString(byte[] a) {
+     internal virtual string toHexString(byte[] bytes) {
        // Each byte becomes exactly two hex digits, so the output length is always twice the input
        // length. For example, {0x0A, 0xFF} gives "0AFF" once upper-cased.
-       Formatter b = new Formatter();
-       foreach (byte c in a) {
-         sbyte d = (sbyte) c;
-         b.format("%02x", new object[1]
+       Formatter formatter = new Formatter();
+       foreach (byte value in bytes) {
+         formatter.format("%02x", new object[1]
          {
-           (object) Byte.valueOf((byte) (int) d)
+           Byte.valueOf(value)
          });
        }
 
-       return String.instancehelper_toUpperCase(b.toString());
+       return String.instancehelper_toUpperCase(formatter.toString());
      }
 
      [LineNumberTable(new byte[] {160, 97, 103, 105, 132, 116, 50, 1, 232, 69})]
      [MethodImpl(MethodImplOptions.NoInlining)]
-     internal virtual byte[] hexStringToByteArray(string a) {
-       // Input must have even length. An odd length makes charAt(d + 1) run past the end on the
-       // last pair. A non-hex character gives digit -1, which corrupts the byte instead of
+     internal virtual byte[] hexStringToByteArray(string hex) {
+       // Input must have even length. An odd length makes charAt(index + 1) run past the end on
+       // the last pair. A non-hex character gives digit -1, which corrupts the byte instead of
        // failing.
-       int b = String.instancehelper_length(a);
-       byte[] c = new byte[b / 2];
-       for (int d = 0; d < b; d += 2) {
-         c[d / 2] = (byte) ((Character.digit(String.instancehelper_charAt(a, d), 16) << 4) +
-                            Character.digit(String.instancehelper_charAt(a, d + 1), 16));
+       int length = String.instancehelper_length(hex);
+       byte[] bytes = new byte[length / 2];
+       for (int index = 0; index < length; index += 2) {
+         bytes[index / 2] = (byte) ((Character.digit(String.instancehelper_charAt(hex, index), 16) << 4) +
+                            Character.digit(String.instancehelper_charAt(hex, index + 1), 16));
        }
 
-       return c;
+       return bytes;
      }
 
      [LineNumberTable(228)]
      [MethodImpl(MethodImplOptions.NoInlining)]
-     internal virtual string toHex(string a) {
-       string b = "%x";
-       object[] c = new object[1];
-       object[] d = c;
-       int index = 0;
+     internal virtual string toHex(string text) {
        // The BigInteger is built with signum 1, so the text bytes are read as an unsigned number.
        // Leading zero bytes would vanish from the result.
-       object obj = (object) new BigInteger(1, String.instancehelper_getBytes(a));
-       d[index] = obj;
-       return String.format(b, c);
+       return String.format("%x", new object[1] { new BigInteger(1, String.instancehelper_getBytes(text)) });
      }
 
      [MethodImpl(MethodImplOptions.NoInlining)]
@@ -105,7 +98,7 @@ namespace TLS {
        // on this order.
        SecretKeySpec secretKeySpec = new SecretKeySpec(key, algo);
        Mac mac = Mac.getInstance(algo);
-       mac.init((Key) secretKeySpec);
+       mac.init(secretKeySpec);
        return this.toHexString(mac.doFinal(data));
      }
 
@@ -131,11 +124,11 @@ namespace TLS {
          hexString = Integer.toHexString(this.sequenceNumberClient);
          // This left-pads the hex to 16 digits, which is 8 bytes. For example, 5 gives
          // "0000000000000005". The int counter only fills the low 8 digits.
-         hexString = String.instancehelper_replace(String.format("%16s", new object[1] {(object) hexString}), ' ', '0');
+         hexString = String.instancehelper_replace(String.format("%16s", new object[1] {hexString}), ' ', '0');
          ++this.sequenceNumberClient;
        } else {
          hexString = Integer.toHexString(this.sequenceNumberServer);
-         hexString = String.instancehelper_replace(String.format("%16s", new object[1] {(object) hexString}), ' ', '0');
+         hexString = String.instancehelper_replace(String.format("%16s", new object[1] {hexString}), ' ', '0');
          ++this.sequenceNumberServer;
        }
 
@@ -168,63 +161,63 @@ namespace TLS {
        this.MAC_KEY_LENGTH = 0;
        this.ENC_KEY_LENGTH = 0;
        this.IV_LENGTH = 0;
-       string str;
+       string cipherSuiteName;
        // The cipher arrives as hex text. For example, "008C" parses to 140, which selects
        // AES_128_CBC_SHA.
        switch (Integer.parseInt(cipher, 16)) {
          case 44:
-           str = "TLS_PSK_WITH_NULL_SHA";
+           cipherSuiteName = "TLS_PSK_WITH_NULL_SHA";
            this.MAC_KEY_LENGTH = 20;
            break;
          case 139:
-           str = "TLS_PSK_WITH_3DES_EDE_CBC_SHA";
+           cipherSuiteName = "TLS_PSK_WITH_3DES_EDE_CBC_SHA";
            this.ENC_KEY_LENGTH = 24;
            this.IV_LENGTH = 8;
            this.MAC_KEY_LENGTH = 20;
            break;
          case 140:
-           str = "TLS_PSK_WITH_AES_128_CBC_SHA";
+           cipherSuiteName = "TLS_PSK_WITH_AES_128_CBC_SHA";
            this.ENC_KEY_LENGTH = 16;
            this.IV_LENGTH = 16;
            this.MAC_KEY_LENGTH = 20;
            break;
          case 174:
-           str = "TLS_PSK_WITH_AES_128_CBC_SHA256";
+           cipherSuiteName = "TLS_PSK_WITH_AES_128_CBC_SHA256";
            this.ENC_KEY_LENGTH = 16;
            this.IV_LENGTH = 16;
            this.MAC_KEY_LENGTH = 32;
            this.finalMacType = "HmacSHA256";
            break;
          case 176:
-           str = "TLS_PSK_WITH_NULL_SHA256";
+           cipherSuiteName = "TLS_PSK_WITH_NULL_SHA256";
            this.MAC_KEY_LENGTH = 32;
            this.finalMacType = "HmacSHA256";
            break;
-         // With str empty, neither branch below matches. hamcAlgoType and hashAlgoType then keep
+         // With cipherSuiteName empty, neither branch below matches. hamcAlgoType and hashAlgoType then keep
          // the values from any earlier call.
          default:
-           str = "";
+           cipherSuiteName = "";
            break;
        }
 
-       if ((String.instancehelper_equals(str, (object) "TLS_PSK_WITH_3DES_EDE_CBC_SHA") || String.instancehelper_equals(str,
-             (object) "TLS_PSK_WITH_AES_128_CBC_SHA") ||
-            String.instancehelper_equals(str, (object) "TLS_PSK_WITH_NULL_SHA")) &&
-           (String.instancehelper_equals(version, (object) "TLS_1_0") ||
-            String.instancehelper_equals(version, (object) "TLS_1_1"))) {
+       if ((String.instancehelper_equals(cipherSuiteName, "TLS_PSK_WITH_3DES_EDE_CBC_SHA") || String.instancehelper_equals(cipherSuiteName,
+             "TLS_PSK_WITH_AES_128_CBC_SHA") ||
+            String.instancehelper_equals(cipherSuiteName, "TLS_PSK_WITH_NULL_SHA")) &&
+           (String.instancehelper_equals(version, "TLS_1_0") ||
+            String.instancehelper_equals(version, "TLS_1_1"))) {
          // SHA-1 based suites under 1.0 and 1.1 use HmacSHA1. Under 1.2, every listed suite
          // switches to HmacSHA256.
          this.hamcAlgoType = "HmacSHA1";
          this.hashAlgoType = "SHA-1";
-       } else if ((String.instancehelper_equals(str, (object) "TLS_PSK_WITH_3DES_EDE_CBC_SHA") ||
-                   String.instancehelper_equals(str,
-                     (object) "TLS_PSK_WITH_AES_128_CBC_SHA") ||
-                   (String.instancehelper_equals(str,
-                      (object) "TLS_PSK_WITH_NULL_SHA") ||
-                    String.instancehelper_equals(str,
-                      (object) "TLS_PSK_WITH_AES_128_CBC_SHA256")) ||
-                   String.instancehelper_equals(str, (object) "TLS_PSK_WITH_NULL_SHA256")) &&
-                  String.instancehelper_equals(version, (object) "TLS_1_2")) {
+       } else if ((String.instancehelper_equals(cipherSuiteName, "TLS_PSK_WITH_3DES_EDE_CBC_SHA") ||
+                   String.instancehelper_equals(cipherSuiteName,
+                     "TLS_PSK_WITH_AES_128_CBC_SHA") ||
+                   (String.instancehelper_equals(cipherSuiteName,
+                      "TLS_PSK_WITH_NULL_SHA") ||
+                    String.instancehelper_equals(cipherSuiteName,
+                      "TLS_PSK_WITH_AES_128_CBC_SHA256")) ||
+                   String.instancehelper_equals(cipherSuiteName, "TLS_PSK_WITH_NULL_SHA256")) &&
+                  String.instancehelper_equals(version, "TLS_1_2")) {
          this.hamcAlgoType = "HmacSHA256";
          this.hashAlgoType = "SHA-256";
        }
@@ -238,8 +231,8 @@ namespace TLS {
      public virtual string calculateHash(string algo, string dataToBeEncrypt) {
        MessageDigest instance = MessageDigest.getInstance(algo);
        // The data is expected as hex text, not raw characters.
-       byte[] numArray = this.hexStringToByteArray(dataToBeEncrypt);
-       return String.instancehelper_toUpperCase(this.toHexString(instance.digest(numArray)));
+       byte[] data = this.hexStringToByteArray(dataToBeEncrypt);
+       return String.instancehelper_toUpperCase(this.toHexString(instance.digest(data)));
      }
 
      [LineNumberTable(new byte[] {160, 155, 135, 107, 139, 132, 106, 236, 61, 232, 69})]
@@ -251,125 +244,120 @@ namespace TLS {
        SessionKeyGenerator.MD5_secret = new byte[length];
        SessionKeyGenerator.SHA1_secret = new byte[length];
        for (int index = 0; index < length; ++index) {
-         SessionKeyGenerator.MD5_secret[index] = (byte) (sbyte) input_secret[index];
-         SessionKeyGenerator.SHA1_secret[index] = (byte) (sbyte) input_secret[input_secret.Length - length + index];
+         SessionKeyGenerator.MD5_secret[index] = input_secret[index];
+         SessionKeyGenerator.SHA1_secret[index] = input_secret[input_secret.Length - length + index];
        }
      }
 
      [LineNumberTable(new byte[] {160, 175, 104, 104, 104, 114, 108})]
      [MethodImpl(MethodImplOptions.NoInlining)]
-     internal virtual void seed_genrator(string server_random, string client_random, string label) {
-       // Only server_random is converted from text to hex. client_random and label must already be
-       // hex strings when passed in.
-       string hex = this.toHex(server_random);
-       string str1 = String.instancehelper_concat(hex, client_random);
-       string str2 = String.instancehelper_concat(str1, label);
-       // This array is replaced on the next line. The seed's size comes from hexStringToByteArray.
-       SessionKeyGenerator.seed = new byte[String.instancehelper_length(str2) / 2];
-       SessionKeyGenerator.seed = this.hexStringToByteArray(str2);
+     internal virtual void seed_genrator(string label, string firstRandom, string secondRandom) {
+       // Only the label is converted from text to hex. firstRandom and secondRandom must already
+       // be hex strings when passed in.
+       string labelHex = this.toHex(label);
+       string labelAndFirstRandom = String.instancehelper_concat(labelHex, firstRandom);
+       string seedHex = String.instancehelper_concat(labelAndFirstRandom, secondRandom);
+       SessionKeyGenerator.seed = this.hexStringToByteArray(seedHex);
      }
 
      [LineNumberTable(new byte[] {160, 193, 198, 106, 112, 112, 113, 114, 114, 178, 111, 111, 111, 112, 112, 112, 176, 114, 114, 114, 114, 114, 114, 178, 99, 105, 105, 105, 105, 105, 137, 140, 113, 166, 159, 17, 98, 105, 98, 135})]
      [MethodImpl(MethodImplOptions.NoInlining)]
-     internal virtual string computePRF_SHA1(byte[] secret, byte[] seed, string hmacAlgo, int output_length) {
-       string a = "";
+     internal virtual string computePRF_SHA1(byte[] seed, byte[] secret, string hmacAlgo, int output_length) {
+       string prf = "";
        try {
-         // In every call here, the secret-derived bytes are the HMAC data and seed is the HMAC
-         // key.
-         string data1 = this.calculateRFC2104HMAC(secret, seed, hmacAlgo);
-         string data2 = this.calculateRFC2104HMAC(this.hexStringToByteArray(data1), seed, hmacAlgo);
-         string data3 = this.calculateRFC2104HMAC(this.hexStringToByteArray(data2), seed, hmacAlgo);
-         string data4 = this.calculateRFC2104HMAC(this.hexStringToByteArray(data3), seed, hmacAlgo);
-         string data5 = this.calculateRFC2104HMAC(this.hexStringToByteArray(data4), seed, hmacAlgo);
-         string data6 = this.calculateRFC2104HMAC(this.hexStringToByteArray(data5), seed, hmacAlgo);
-         string data7 = this.calculateRFC2104HMAC(this.hexStringToByteArray(data6), seed, hmacAlgo);
-         // Each chained value is extended with the secret before the second round of HMACs.
-         string str1 = String.instancehelper_concat(data1, this.toHexString(secret));
-         string str2 = String.instancehelper_concat(data2, this.toHexString(secret));
-         string str3 = String.instancehelper_concat(data3, this.toHexString(secret));
-         string str4 = String.instancehelper_concat(data4, this.toHexString(secret));
-         string str5 = String.instancehelper_concat(data5, this.toHexString(secret));
-         string str6 = String.instancehelper_concat(data6, this.toHexString(secret));
-         string str7 = String.instancehelper_concat(data7, this.toHexString(secret));
-         string data8 = this.calculateRFC2104HMAC(this.hexStringToByteArray(str1), seed, hmacAlgo);
-         string data9 = this.calculateRFC2104HMAC(this.hexStringToByteArray(str2), seed, hmacAlgo);
-         string data10 = this.calculateRFC2104HMAC(this.hexStringToByteArray(str3), seed, hmacAlgo);
-         string data11 = this.calculateRFC2104HMAC(this.hexStringToByteArray(str4), seed, hmacAlgo);
-         string data12 = this.calculateRFC2104HMAC(this.hexStringToByteArray(str5), seed, hmacAlgo);
-         string data13 = this.calculateRFC2104HMAC(this.hexStringToByteArray(str6), seed, hmacAlgo);
-         string data14 = this.calculateRFC2104HMAC(this.hexStringToByteArray(str7), seed, hmacAlgo);
+         // In every call here, the seed-derived bytes are the HMAC data and the secret is the
+         // HMAC key.
+         string data1 = this.calculateRFC2104HMAC(seed, secret, hmacAlgo);
+         string data2 = this.calculateRFC2104HMAC(this.hexStringToByteArray(data1), secret, hmacAlgo);
+         string data3 = this.calculateRFC2104HMAC(this.hexStringToByteArray(data2), secret, hmacAlgo);
+         string data4 = this.calculateRFC2104HMAC(this.hexStringToByteArray(data3), secret, hmacAlgo);
+         string data5 = this.calculateRFC2104HMAC(this.hexStringToByteArray(data4), secret, hmacAlgo);
+         string data6 = this.calculateRFC2104HMAC(this.hexStringToByteArray(data5), secret, hmacAlgo);
+         string data7 = this.calculateRFC2104HMAC(this.hexStringToByteArray(data6), secret, hmacAlgo);
+         // Each chained value is extended with the seed before the second round of HMACs.
+         string str1 = String.instancehelper_concat(data1, this.toHexString(seed));
+         string str2 = String.instancehelper_concat(data2, this.toHexString(seed));
+         string str3 = String.instancehelper_concat(data3, this.toHexString(seed));
+         string str4 = String.instancehelper_concat(data4, this.toHexString(seed));
+         string str5 = String.instancehelper_concat(data5, this.toHexString(seed));
+         string str6 = String.instancehelper_concat(data6, this.toHexString(seed));
+         string str7 = String.instancehelper_concat(data7, this.toHexString(seed));
+         string data8 = this.calculateRFC2104HMAC(this.hexStringToByteArray(str1), secret, hmacAlgo);
+         string data9 = this.calculateRFC2104HMAC(this.hexStringToByteArray(str2), secret, hmacAlgo);
+         string data10 = this.calculateRFC2104HMAC(this.hexStringToByteArray(str3), secret, hmacAlgo);
+         string data11 = this.calculateRFC2104HMAC(this.hexStringToByteArray(str4), secret, hmacAlgo);
+         string data12 = this.calculateRFC2104HMAC(this.hexStringToByteArray(str5), secret, hmacAlgo);
+         string data13 = this.calculateRFC2104HMAC(this.hexStringToByteArray(str6), secret, hmacAlgo);
+         string data14 = this.calculateRFC2104HMAC(this.hexStringToByteArray(str7), secret, hmacAlgo);
          // The seven outputs are concatenated, so at most 7 times the digest length is available.
          // With HmacSHA1 that is 140 bytes.
-         a = data8;
-         a = String.instancehelper_concat(a, data9);
-         a = String.instancehelper_concat(a, data10);
-         a = String.instancehelper_concat(a, data11);
-         a = String.instancehelper_concat(a, data12);
-         a = String.instancehelper_concat(a, data13);
-         a = String.instancehelper_concat(a, data14);
+         prf = data8;
+         prf = String.instancehelper_concat(prf, data9);
+         prf = String.instancehelper_concat(prf, data10);
+         prf = String.instancehelper_concat(prf, data11);
+         prf = String.instancehelper_concat(prf, data12);
+         prf = String.instancehelper_concat(prf, data13);
+         prf = String.instancehelper_concat(prf, data14);
          // A request longer than the available output ends the whole process after the dialog,
          // with no error returned to the caller.
-         if (String.instancehelper_length(a) < output_length * 2) {
-           JOptionPane.showMessageDialog((Component) null, (object) "More rounds required of MD5/SHA1",
+         if (String.instancehelper_length(prf) < output_length * 2) {
+           JOptionPane.showMessageDialog((Component) null, "More rounds required of MD5/SHA1",
              "information", JOptionPane.INFORMATION_MESSAGE);
            java.lang.System.exit(0);
          }
 
          // Two hex characters make one output byte.
-         a = String.instancehelper_substring(a, 0, output_length * 2);
+         prf = String.instancehelper_substring(prf, 0, output_length * 2);
        } catch (InvalidKeyException ex) {
          // On either exception the stack trace is printed and the method returns "" instead of
          // throwing.
-         Throwable.instancehelper_printStackTrace((System.Exception) ex);
+         Throwable.instancehelper_printStackTrace(ex);
        } catch (NoSuchAlgorithmException ex) {
-         Throwable.instancehelper_printStackTrace((System.Exception) ex);
+         Throwable.instancehelper_printStackTrace(ex);
        }
 
-       return a;
+       return prf;
      }
 
      [LineNumberTable(new byte[] {160, 252, 135, 141, 138, 141, 102, 137, 154, 202, 174, 105, 136, 136, 109, 142, 105, 99, 104, 106, 133, 105, 104, 104, 137, 106, 201, 117, 130, 235, 49, 233, 82})]
      [MethodImpl(MethodImplOptions.NoInlining)]
      [Throws(new string[] {"java.security.NoSuchAlgorithmException", "java.security.InvalidKeyException", "javax.crypto.ShortBufferException", "java.lang.IllegalStateException"})]
-     internal virtual string computePRF_SHA256(byte[] secret, string seed, string label) {
-       byte[] bytes =
-         secret;
+     internal virtual string computePRF_SHA256(byte[] secret, string label, string seed) {
        byte[] data;
-       // Here seed holds the label text. The label picks the output size: 48 bytes for the master
-       // secret, 128 for key expansion and 12 for finished.
-       if (String.instancehelper_equals(seed, (object) "master secret")) {
+       // The label picks the output size: 48 bytes for the master secret, 128 for key expansion
+       // and 12 for finished.
+       if (String.instancehelper_equals(label, "master secret")) {
          data = new byte[48];
-       } else if (String.instancehelper_equals(seed, (object) "key expansion")) {
-         int length = 128;
-         data = new byte[length];
-       } else if (String.instancehelper_equals(seed, (object) "server finished") ||
-                  String.instancehelper_equals(seed, (object) "client finished")) {
+       } else if (String.instancehelper_equals(label, "key expansion")) {
+         data = new byte[128];
+       } else if (String.instancehelper_equals(label, "server finished") ||
+                  String.instancehelper_equals(label, "client finished")) {
          data = new byte[12];
        } else {
          // Any other label yields half its character count in bytes.
-         data = new byte[String.instancehelper_length(seed) / 2];
+         data = new byte[String.instancehelper_length(label) / 2];
        }
 
-       // The text label is hex-encoded and then turned back into its bytes. The label parameter,
+       // The text label is hex-encoded and then turned back into its bytes. The seed parameter,
        // by contrast, is already hex.
-       seed = this.toHex(seed);
-       byte[] numArray1 = this.hexStringToByteArray(seed);
-       byte[] numArray2 = this.hexStringToByteArray(label);
+       label = this.toHex(label);
+       byte[] labelBytes = this.hexStringToByteArray(label);
+       byte[] seedBytes = this.hexStringToByteArray(seed);
        // hamcAlgoType must be set by setMacAndAlgoDetails first. Otherwise getInstance receives
        // null.
        Mac mac = Mac.getInstance(this.hamcAlgoType);
-       SecretKeySpec key = new SecretKeySpec(bytes, this.hamcAlgoType);
-       mac.init((Key) key);
+       SecretKeySpec key = new SecretKeySpec(secret, this.hamcAlgoType);
+       mac.init(key);
        int offset = 0;
        // A(1) = HMAC(label || seed). The label bytes go first because HMAC input order matters.
-       mac.update(numArray1);
-       byte[] output = mac.doFinal(numArray2);
+       mac.update(labelBytes);
+       byte[] output = mac.doFinal(seedBytes);
        // Each block is HMAC(A(i) || label || seed), and the block size is assumed to be 32 bytes,
        // the SHA-256 output size.
        while (offset < data.Length) {
          mac.update(output);
-         mac.update(numArray1);
-         mac.update(numArray2);
+         mac.update(labelBytes);
+         mac.update(seedBytes);
          // A full block is written in place only when another block follows. For 48 bytes, block
          // one fills 0 to 31 and the final 16 bytes are copied from the next digest.
          if (offset + 32 < data.Length) {
