@@ -173,7 +173,7 @@ namespace VelveNix.SecurityProtocolManager
 
                 // The OTA counter goes up on each envelope and stops at 0xFFFFFFFFFF, the largest
                 // value its 5-byte field holds.
-                if (Counter < 1099511627775)
+                if (Counter < Constants.COUNTER_MAXIMUM_VALUE)
                 {
                     Counter += 1;
                 }
@@ -207,7 +207,7 @@ namespace VelveNix.SecurityProtocolManager
                         envolopeDataAvailable = new ApduCommand(HexStringConverter.FromByte(ResourceManager.ClassByte) + "C2000010D60E99010982028281B8028100B701" + headerLen);
                         envolopeDataAvailableResponse = TransmitCommand(envolopeDataAvailable);
 
-                        if (Counter < 1099511627775)
+                        if (Counter < Constants.COUNTER_MAXIMUM_VALUE)
                         {
                             Counter += 1;
                         }
@@ -244,7 +244,7 @@ namespace VelveNix.SecurityProtocolManager
                         envolopeDataAvailable = new ApduCommand(HexStringConverter.FromByte(ResourceManager.ClassByte) + "C2000010D60E99010982028281B8028100B701" + headerLen);
                         envolopeDataAvailableResponse = TransmitCommand(envolopeDataAvailable);
 
-                        if (Counter < 1099511627775)
+                        if (Counter < Constants.COUNTER_MAXIMUM_VALUE)
                         {
                             Counter += 1;
                         }
@@ -514,7 +514,7 @@ namespace VelveNix.SecurityProtocolManager
 
 
                     envolopeDataAvailableResponse = TransmitCommand(envolopeDataAvailable);
-                    if (Counter < 1099511627775)
+                    if (Counter < Constants.COUNTER_MAXIMUM_VALUE)
                     {
                         Counter += 1;
                     }
@@ -527,7 +527,7 @@ namespace VelveNix.SecurityProtocolManager
                     // The length byte is the byte count of the channel data, as in the other envelopes.
                     envolopeDataAvailable = new ApduCommand(HexStringConverter.FromByte(ResourceManager.ClassByte) + "C2000010D60E99010982028281B8028100B701" + HexStringConverter.DecimalToHexString(fullChannelData.Length / 2));
                     envolopeDataAvailableResponse = TransmitCommand(envolopeDataAvailable);
-                    if (Counter < 1099511627775)
+                    if (Counter < Constants.COUNTER_MAXIMUM_VALUE)
                     {
                         Counter += 1;
                     }
@@ -647,7 +647,7 @@ namespace VelveNix.SecurityProtocolManager
 
                 envolopeDataAvailable = new ApduCommand(HexStringConverter.FromByte(ResourceManager.ClassByte) + "C2000010D60E99010982028281B8028100B701" + HexStringConverter.DecimalToHexString(fullheaderData.Length / 2));
                 envolopeDataAvailableResponse = TransmitCommand(envolopeDataAvailable);
-                if (Counter < 1099511627775)
+                if (Counter < Constants.COUNTER_MAXIMUM_VALUE)
                 {
                     Counter += 1;
                 }
@@ -849,7 +849,7 @@ namespace VelveNix.SecurityProtocolManager
                 {
                     envolopeDataAvailable = new ApduCommand(HexStringConverter.FromByte(ResourceManager.ClassByte) + "C2000010D60E99010982028281B8028100B701" + headerLen);
                     envolopeDataAvailableResponse = TransmitCommand(envolopeDataAvailable);
-                    if (Counter < 1099511627775)
+                    if (Counter < Constants.COUNTER_MAXIMUM_VALUE)
                     {
                         Counter += 1;
                     }
@@ -858,7 +858,7 @@ namespace VelveNix.SecurityProtocolManager
                 {
                     envolopeDataAvailable = new ApduCommand(HexStringConverter.FromByte(ResourceManager.ClassByte) + "C2000010D60E99010982028281B8028100B701" + headerLen);
                     envolopeDataAvailableResponse = TransmitCommand(envolopeDataAvailable);
-                    if (Counter < 1099511627775)
+                    if (Counter < Constants.COUNTER_MAXIMUM_VALUE)
                     {
                         Counter += 1;
                     }
@@ -1927,7 +1927,7 @@ namespace VelveNix.SecurityProtocolManager
                 }
                 else
                 {
-                    if (Counter < 1099511627775)
+                    if (Counter < Constants.COUNTER_MAXIMUM_VALUE)
                     {
                         Counter += 1;
                     }

@@ -114,14 +114,14 @@ namespace VelveNix.SecurityProtocolManager
                     {
                         response = cardIo.SendApdu(new ApduCommand(concateMsgsList[0]));
                     }
-                    if (Counter < 1099511627775)      //0xFFFFFFFFFF
+                    if (Counter < Constants.COUNTER_MAXIMUM_VALUE)
                     {
                         ++Counter;
                     }
                 }
                 catch
                 {
-                    if (Counter < 1099511627775)       //0xFFFFFFFFFF
+                    if (Counter < Constants.COUNTER_MAXIMUM_VALUE)
                     {
                         ++Counter;
                     }

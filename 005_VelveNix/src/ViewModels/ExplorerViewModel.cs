@@ -244,7 +244,7 @@ namespace VelveNix.ViewModels
             {
                 value = HexStringConverter.VerifyHex(value, HexStringConverter.HexSeparator.Space);
 
-                if (HexStringConverter.HexStringToLong(value) <= 1099511627775L)
+                if (HexStringConverter.HexStringToLong(value) <= Constants.COUNTER_MAXIMUM_VALUE)
                     SetProperty(ref MainViewModel.retainedValueOfScp80Counter, value, "CurrentCounter");
                 OnPropertyChanged("CurrentCounter");
             }

@@ -31,7 +31,7 @@ namespace VelveNix.ViewModels
                 // 1099511627775 is 0xFFFFFFFFFF, the largest value that fits in five bytes (2^40 -
                 // 1). Counters at or below it are kept as written, so "0000000010" stays
                 // "0000000010" with its leading zeros.
-                if (HexStringConverter.HexStringToLong(currentLoaderItem.CurrentCounter) <= 1099511627775)
+                if (HexStringConverter.HexStringToLong(currentLoaderItem.CurrentCounter) <= Constants.COUNTER_MAXIMUM_VALUE)
                 {
                     // The kept text, not a reformatted number, goes into the shared retained
                     // counter, so the main window sees exactly the stored digits.
@@ -236,7 +236,7 @@ namespace VelveNix.ViewModels
                 // Same five-byte clamp as in the CAT_TP import: values above 0xFFFFFFFFFF
                 // (1099511627775) become "FFFFFFFFFF". The result is written to the same shared
                 // retained counter the CAT_TP import uses, so whichever import runs last sets it.
-                if (HexStringConverter.HexStringToLong(currentLoaderItem.CurrentCounter) <= 1099511627775)
+                if (HexStringConverter.HexStringToLong(currentLoaderItem.CurrentCounter) <= Constants.COUNTER_MAXIMUM_VALUE)
                 {
                     MainWindowViewModel.retainedValueOfScp80Counter = currentLoaderItem.CurrentCounter;
                 }

@@ -36,7 +36,7 @@ namespace VelveNix.ViewModels
                 currentLoaderItem.CurrentCounter = GetElementValue(node["CurrentCounter"]);
                 // 1099511627775 is 2^40 - 1, the largest value that fits in five bytes, written in
                 // hex as FFFFFFFFFF. A stored counter at or below that limit is kept as read.
-                if (Common.HexStringConverter.HexStringToLong(currentLoaderItem.CurrentCounter) <= 1099511627775)
+                if (Common.HexStringConverter.HexStringToLong(currentLoaderItem.CurrentCounter) <= Constants.COUNTER_MAXIMUM_VALUE)
                 {
                     // The retained counter lives on MainWindowViewModel, so the SCP80 item
                     // imported last sets it.

@@ -54,7 +54,7 @@ namespace VelveNix.ViewModels
                 // at or below it is kept as read; anything larger is clamped to "FFFFFFFFFF" on
                 // both the item and the shared retained value, so an export writes a five-byte
                 // counter.
-                if (HexStringConverter.HexStringToLong(loaderNode.CurrentCounter) <= 1099511627775)
+                if (HexStringConverter.HexStringToLong(loaderNode.CurrentCounter) <= Constants.COUNTER_MAXIMUM_VALUE)
                 {
                     // The retained static value, not the item's own CurrentCounter, is what
                     // DoExportCommunicationProtocol writes as CurrentCounter. Importing therefore
