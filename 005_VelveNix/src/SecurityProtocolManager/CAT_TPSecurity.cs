@@ -1869,9 +1869,9 @@ namespace VelveNix.SecurityProtocolManager
             while (!totalDataToBeSend.Equals(""))
             {
                 // Announces the data length in a 37 TLV. Lengths over 237 bytes are sent as FF.
-                string deviceIdentitiesTlv = HexStringConverter.GetLengthAsInt(totalDataToBeSend) > 237 ? "3701FF" : "3701" + HexStringConverter.GetLengthAsRequired(totalDataToBeSend, 1, HexStringConverter.HexLengthFormat.WithCoiceOfLength);
+                string channelDataLengthTlv = HexStringConverter.GetLengthAsInt(totalDataToBeSend) > 237 ? "3701FF" : "3701" + HexStringConverter.GetLengthAsRequired(totalDataToBeSend, 1, HexStringConverter.HexLengthFormat.WithCoiceOfLength);
 
-                var cmd = CommandBuilder.CattpGetDataAvailableEnvelopeCommand(this.channelID, deviceIdentitiesTlv);
+                var cmd = CommandBuilder.CattpGetDataAvailableEnvelopeCommand(this.channelID, channelDataLengthTlv);
                 cmdrssp = cardIo.SendApdu(cmd);
 
                 int tempBufferLength = bufferSize;
