@@ -454,12 +454,18 @@ namespace VelveNix.Common
 
         #endregion
 
+        /// <summary>
+        /// Index of the first "23" on a byte boundary whose length covers the rest of the text
+        /// exactly; the first plain match when none does.
+        /// </summary>
         private static int FindExpandedResponseTag(string data)
         {
             for (int i = 0; i + 4 <= data.Length; i += 2)
             {
                 if (!data.Substring(i, 2).Equals("23"))
+                {
                     continue;
+                }
                 string rest = data.Substring(i + 2);
                 string first = rest.Substring(0, 2);
                 int lenStart = (first == "81" || first == "82" || first == "83") ? 2 : 0;
@@ -468,7 +474,9 @@ namespace VelveNix.Common
                 if (rest.Length >= lenStart + lenChars
                     && int.TryParse(rest.Substring(lenStart, lenChars), NumberStyles.HexNumber, null, out len)
                     && rest.Length == len * 2 + lenStart + lenChars)
+                {
                     return i;
+                }
             }
             return data.IndexOf("23");
         }
