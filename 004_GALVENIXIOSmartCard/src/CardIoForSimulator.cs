@@ -230,9 +230,9 @@ namespace GALVENIX.IO.SmartCard
                             {
                                 InvokeCardInserted(new EventArgs());
                             }
-                            // An in-use reader is reported as an insertion too, so CardInserted
-                            // can fire twice for one change.
-                            if ((eventState & (uint)CardReaderStates.Inuse) == (uint)CardReaderStates.Inuse)
+                            // A reader in use by another connection is reported as an insertion,
+                            // once a change and not while this instance holds the card.
+                            else if ((eventState & (uint)CardReaderStates.Inuse) == (uint)CardReaderStates.Inuse && cardHandler == 0)
                                 InvokeCardInserted(new EventArgs());
                         }
                         // Feed the observed state back in, so the next call blocks until something
@@ -444,8 +444,8 @@ namespace GALVENIX.IO.SmartCard
             // The PCI header is two uint fields, so its length is 8 bytes.
             sendProtocolCaller.MCbPciLength = 2 * sizeof(uint);
 
-            const int sizeOfResponseBuffer = 0xFF;
-            // 255 data bytes plus the two status bytes SW1 and SW2, so the buffer is 257 bytes.
+            const int sizeOfResponseBuffer = 0x100;
+            // 256 data bytes plus the two status bytes SW1 and SW2, so the buffer is 258 bytes.
             var receiveBuffer = new byte[sizeOfResponseBuffer + 2]; // +2 for SW1 SW2
             var lenReceiveBuffer = (uint)sizeOfResponseBuffer + 2;
 
