@@ -2,12 +2,15 @@ namespace Security.Tests
 {
     using System;
     using System.Collections.Generic;
+    using System.Collections.ObjectModel;
     using System.Linq;
+    using System.Reflection;
     using System.Security.Cryptography;
     using GALVENIX.IO.SmartCard.DataTypes;
     using GALVENIX.IO.SmartCard.Facades;
     using NUnit.Framework;
     using VelveNix.AlgoManager;
+    using VelveNix.CardManager;
     using VelveNix.CommandsManager;
     using VelveNix.Common;
     using VelveNix.Enums;
@@ -16,6 +19,7 @@ namespace Security.Tests
     using VelveNix.Models.Configurations;
     using VelveNix.SecurityProtocolManager;
     using VelveNix.SessionManager;
+    using VelveNix.ViewModels.Base;
 
     /// <summary>
     /// The rules the VelveNix jobs rest on: hex text and lengths, TLVs, the expanded remote command
@@ -220,6 +224,48 @@ namespace Security.Tests
         private static byte[] Hex(string hex)
         {
             return Enumerable.Range(0, hex.Length / 2).Select(i => Convert.ToByte(hex.Substring(i * 2, 2), 16)).ToArray();
+        }
+
+        [Test]
+        public void CardScanKeepsThePackagesOfEveryPage()
+        {
+            // GlobalPlatform GET STATUS: 6310 brings a page and asks for the next (P2 01); 9000 ends.
+            var session = new ScriptedSession("03A000010100" + "6310", "03A000020100" + "6310", "03A000030100" + "9000");
+            var cardItems = new ObservableCollection<CardItem>();
+            var manager = CardManagerOver(new SCP02(), session, cardItems);
+
+            typeof(CardManager).GetMethod("ScanPackages", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(manager, null);
+
+            CollectionAssert.AreEqual(new[] { "A0 00 01", "A0 00 02", "A0 00 03" }, cardItems.Select(item => item.AID));
+            CollectionAssert.AreEqual(new[] { "80F22000024F00", "80F22001024F00", "80F22001024F00" }, session.Sent);
+        }
+
+        [Test]
+        public void OtaLinkScanEndsOnAnUnexpectedStatus()
+        {
+            // Over SCP80 a page of links that ends in another status is reported, and the scan goes on.
+            var session = new ScriptedSession("6310", "9000", "6A82");
+            var messages = new List<string>();
+            var manager = CardManagerOver(new SCP80(), session, new ObservableCollection<CardItem>());
+            manager.CustomMessageSent += (sender, e) => messages.Add(e.Argument);
+
+            typeof(CardManager).GetMethod("ScanLinksPackageToApplets", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(manager, null);
+
+            CollectionAssert.AreEqual(new[] { "Get Response on Get Status List Packages-Applets (Suite) returns the status 6A82" }, messages);
+        }
+
+        [Test]
+        public void ParameterizedCommandWithoutACanExecuteCheckCanRun()
+        {
+            Assert.IsTrue(new RelayCommandParameterized(parameter => { }, null).CanExecute(null));
+        }
+
+        private static CardManager CardManagerOver(object configuration, ISessionManager session, ObservableCollection<CardItem> cardItems)
+        {
+            var details = new Dictionary<string, Dictionary<GetStatusCommandTags, string>>();
+            var manager = new CardManager(string.Empty, configuration, ref cardItems, ref details);
+            typeof(CardManager).GetField("sessionManager", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(manager, session);
+            return manager;
         }
 
         /// <summary>

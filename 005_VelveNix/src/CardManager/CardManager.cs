@@ -256,6 +256,8 @@ namespace VelveNix.CardManager
 
             ApduCommand command = new ApduCommand(strCommand);
             ApduResponse response = TransmitCommand(command, true);
+            if (response == null)
+                throw new VelveNixException("A communications error with the smart card has been detected. Retry the operation.");
 
             // The final response is fetched, but its status is neither checked nor reported to the
             // caller.
@@ -316,6 +318,8 @@ namespace VelveNix.CardManager
 
             ApduCommand command = new ApduCommand(strCommand);
             ApduResponse response = TransmitCommand(command, true);
+            if (response == null)
+                throw new VelveNixException("A communications error with the smart card has been detected. Retry the operation.");
 
             string Status = response.Sw1Sw2;
             if (crntSelectedProtocol.Equals("SCP80"))
@@ -974,7 +978,12 @@ namespace VelveNix.CardManager
                             throw new VelveNixException("A communications error with the smart card has been detected. Retry the operation.");
 
                         if (response != null && response.Sw1Sw2.Equals("6310"))
+                        {
+                            // A page answered with 6310 carries its data directly, as the first page does.
                             allEntriesAreYetToBeFetched = false;
+                            data = UnWrapResponseData(response.ResponseData);
+                            FillCardItems(ref cardItems, CardItemType.Package, HexStringConverter.ToByteArray(data, HexStringConverter.HexSeparator.None));
+                        }
                         else
                         {
                             if (response != null && !response.Sw1Sw2.Equals("9000"))
@@ -1121,12 +1130,14 @@ namespace VelveNix.CardManager
                             allEntriesAreYetToBeFetched = false;
                             FillCardItems(ref cardItems, CardItemType.Package, HexStringConverter.ToByteArray(Data1, HexStringConverter.HexSeparator.None));
 
-                            // This loop ends only when a page returns something other than 6310. A
-                            // response without SW1 91 repeats the request with no limit.
+                            // This loop ends when a page returns something other than 6310. A
+                            // response without SW1 91 ends the scan with an error.
                             while (!allEntriesAreYetToBeFetched)
                             {
                                 command = new ApduCommand(new byte[] { 0x80, 0xF2, 0x20, 0x01, 0x02, 0x4F, 0x00 });
                                 response = TransmitCommand(command, true);
+                                if (response == null)
+                                    throw new VelveNixException("A communications error with the smart card has been detected. Retry the operation.");
                                 if (response != null && response.Sw1_Equals((byte)0x91))
                                 {
                                     Data1 = PORHelper.FetchedDataFromHttpResponse(sessionManager, response, out ApduRspfinal);
@@ -1145,6 +1156,8 @@ namespace VelveNix.CardManager
                                     }
                                     FillCardItems(ref cardItems, CardItemType.Package, HexStringConverter.ToByteArray(Data1, HexStringConverter.HexSeparator.None));
                                 }
+                                else
+                                    throw new VelveNixException("Get Status List Packages (Suite) returns the status " + response);
                             }
                             break;
                         }
@@ -1207,7 +1220,12 @@ namespace VelveNix.CardManager
                         if (response == null)
                             throw new VelveNixException("A communications error with the smart card has been detected. Retry the operation.");
                         if (response != null && response.Sw1Sw2.Equals("6310"))
+                        {
+                            // A page answered with 6310 carries its data directly, as the first page does.
                             allEntriesAreYetToBeFetched = false;
+                            data = UnWrapResponseData(response.ResponseData);
+                            FillCardItems(ref cardItems, CardItemType.Applet, HexStringConverter.ToByteArray(data, HexStringConverter.HexSeparator.None));
+                        }
                         else
                         {
                             // A last page answered with 9000 carries its data directly.
@@ -1353,6 +1371,8 @@ namespace VelveNix.CardManager
                             {
                                 command = new ApduCommand(new byte[] { 0x80, 0xF2, 0x40, 0x01, 0x02, 0x4F, 0x00 });
                                 response = TransmitCommand(command, true);
+                                if (response == null)
+                                    throw new VelveNixException("A communications error with the smart card has been detected. Retry the operation.");
                                 if (response != null && response.Sw1_Equals((byte)0x91))
                                 {
                                     tmpData = PORHelper.FetchedDataFromHttpResponse(sessionManager, response, out finalRsp);
@@ -1370,6 +1390,8 @@ namespace VelveNix.CardManager
 
                                     FillCardItems(ref cardItems, CardItemType.Applet, HexStringConverter.ToByteArray(tmpData, HexStringConverter.HexSeparator.None));
                                 }
+                                else
+                                    throw new VelveNixException("Get Status List Applets (Suite) returns the status " + response);
                             }
                             break;
                         }
@@ -1494,7 +1516,12 @@ namespace VelveNix.CardManager
                             if (response == null)
                                 throw new VelveNixException("A communications error with the smart card has been detected. Retry the operation.");
                             if (response != null && response.Sw1Sw2.Equals("6310"))
+                            {
+                                // A page answered with 6310 carries its data directly, as the first page does.
                                 allEntriesAreYetToBeFetched = false;
+                                data = UnWrapResponseData(response.ResponseData);
+                                FillLinksPackageToAppletCardItem(ref cardItems, HexStringConverter.ToByteArray(data, HexStringConverter.HexSeparator.None));
+                            }
                             else
                             {
                                 // A last page answered with 9000 carries its data directly.
@@ -1613,13 +1640,10 @@ namespace VelveNix.CardManager
                                 else
                                 {
                                     // Over SCP80 an unexpected status is only reported as a
-                                    // message. The flag stays false, so paging keeps requesting.
+                                    // message, and paging ends as on the last page.
                                     if (response != null && !response.Sw1Sw2_Equals("9000"))
                                         this.RaiseCustomMessageSent(new GenericEventArgs<string>("Get Response on Get Status List Packages-Applets (Suite) returns the status " + response));
-                                    else
-                                    {
-                                        allEntriesAreYetToBeFetched = true;
-                                    }
+                                    allEntriesAreYetToBeFetched = true;
 
                                 }
                                 Data = tmpData;
@@ -1653,6 +1677,8 @@ namespace VelveNix.CardManager
                                 {
                                     command = new ApduCommand(new byte[] { 0x80, 0xF2, 0x10, 0x01, 0x02, 0x4F, 0x00 });
                                     response = TransmitCommand(command, true);
+                                    if (response == null)
+                                        throw new VelveNixException("A communications error with the smart card has been detected. Retry the operation.");
 
                                     if (response != null && response.Sw1_Equals((byte)0x91))
                                     {
@@ -1670,6 +1696,8 @@ namespace VelveNix.CardManager
                                         }
                                         FillLinksPackageToAppletCardItem(ref cardItems, HexStringConverter.ToByteArray(tmpData, HexStringConverter.HexSeparator.None));
                                     }
+                                    else
+                                        throw new VelveNixException("Get Status List Packages-Applets (Suite) returns the status " + response);
                                 }
                                 break;
                             }

@@ -44,11 +44,11 @@ namespace VelveNix.ViewModels.Base
 
         public bool CanExecute(object parameter)
         {
-            // With no can-execute delegate, the command stays disabled.
+            // With no can-execute delegate, the command can always run.
             if (_canexecutemethod != null)
                 return _canexecutemethod(parameter);
 
-            return false;
+            return true;
         }
 
         #endregion //ICommand Members
