@@ -191,17 +191,25 @@ namespace Security.Tests
             var session = new SessionManager(string.Empty, new SCP80());
             var commands = new List<string>();
             session.ApduCommandSent += (sender, e) => commands.Add(e.Argument);
+            // A second session on the card that the first one holds reports its own traffic too.
+            var next = new SessionManager(string.Empty, new SCP80());
+            var nextCommands = new List<string>();
+            next.ApduCommandSent += (sender, e) => nextCommands.Add(e.Argument);
             try
             {
                 Assert.IsNotNull(session.ConnectCard());
                 Assert.AreEqual("CAFE9000", session.TransmitCommand(new GALVENIX.IO.SmartCard.DataTypes.ApduCommand("80CA00FE02CAFE")).ToString());
+                CollectionAssert.AreEqual(new[] { "8010000020" + string.Concat(Enumerable.Repeat("FF", 32)), "80CA00FE02CAFE" }, commands);
+
+                Assert.IsNotNull(next.ConnectCard());
+                CollectionAssert.AreEqual(commands.Skip(2), nextCommands);
+                CollectionAssert.IsNotEmpty(nextCommands);
             }
             finally
             {
+                next.DisconnectCard();
                 session.DisconnectCard();
             }
-
-            CollectionAssert.AreEqual(new[] { "8010000020" + string.Concat(Enumerable.Repeat("FF", 32)), "80CA00FE02CAFE" }, commands);
         }
 
         [Test]

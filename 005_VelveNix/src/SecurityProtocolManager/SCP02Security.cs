@@ -311,12 +311,15 @@ namespace VelveNix.SecurityProtocolManager
             // Sets the class byte to 84 to mark secure messaging; this class byte is part of the
             // MAC input.
             unWrappedCommand[0] = 0x84;
+            // A header followed only by Le has no data field: Le is dropped and Lc becomes 00.
+            if (unWrappedCommand.Length == 5)
+                unWrappedCommand[4] = 0;
             byte[] ddPadding;
 
             //---------------------------------------------------
             ddPadding = new byte[(unWrappedCommand[4]) + 1];
-            // Assumes a short APDU with a nonzero Lc at byte 4; a command with no data or an
-            // extended length will not fit this layout.
+            // Assumes a short APDU with Lc at byte 4; an extended length will not fit this
+            // layout.
             Array.Copy(unWrappedCommand, 5, ddPadding, 0, unWrappedCommand[4]);
 
             ddPadding[unWrappedCommand[4]] = 0x80;   //Padding Data

@@ -59,6 +59,7 @@ namespace VelveNix.SecurityProtocolManager
         /// <returns>boolean value</returns>
         public bool EstablishSession()
         {
+            mandatoryTlvsCount = 0;
             ApduResponse response = null;
             ApduCommand command = sendAdministrativeSessionCommand(ref response);
 
@@ -498,8 +499,7 @@ namespace VelveNix.SecurityProtocolManager
                 if (status)
                 {
                     // Exactly two mandatory TLVs, bearer description and buffer size, must have
-                    // been counted. The count is a field that is never reset, so a second call on
-                    // the same instance sees a higher value.
+                    // been counted since the session was asked for.
                     if (mandatoryTlvsCount == 2)
                     {
                         mandatoryTlvsCount = 2;

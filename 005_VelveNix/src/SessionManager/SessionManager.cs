@@ -333,9 +333,9 @@ namespace VelveNix.SessionManager
 
                 if (isReaderAvailable)
                 {
+                    SubscribeSmartcardIoEvents(true);
                     if (!isCardPresent)
                     {
-                        SubscribeSmartcardIoEvents(true);
                         // Connects only when the status reports no card present; otherwise the
                         // existing connection is kept.
                         cardIo.ConnectCard();

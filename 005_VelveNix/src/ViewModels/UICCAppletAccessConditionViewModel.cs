@@ -331,6 +331,9 @@ namespace VelveNix.ViewModels
         /// </summary>
         public void CheckCheckboxAfterImport(string AccessConditionFulfilled)
         {
+            // A coding stored by OK carries the "02" UICC prefix before its three bytes.
+            if (AccessConditionFulfilled.Length == 8 && AccessConditionFulfilled.StartsWith("02"))
+                AccessConditionFulfilled = AccessConditionFulfilled.Substring(2);
             // Only this exact string is skipped. Other all-zero values are parsed but set nothing.
             if (AccessConditionFulfilled != "000000")
             {

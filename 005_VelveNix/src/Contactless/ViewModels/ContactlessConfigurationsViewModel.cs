@@ -394,8 +394,8 @@ namespace VelveNix.Contactless.ViewModels
                 }
             }
 
-            // With type or identifier set, an empty name is reported and the method stops. The
-            // 2-byte length rule applies only when neither enum is set.
+            // With type or identifier set, an empty name is reported and the method stops. A
+            // name that is given must be 2 bytes.
             if (item.ContactlessProtocolParametersProfileType != ProtocolProfileType.None || item.ContactlessProtocolProfileIdentifier != ProtocolProfileIdentifier.None)
             {
                 if (string.IsNullOrEmpty(item.ContactlessProtocolProfileIdentifierName))
@@ -404,7 +404,7 @@ namespace VelveNix.Contactless.ViewModels
                     return;
                 }
             }
-            else if (!string.IsNullOrEmpty(item.ContactlessProtocolProfileIdentifierName) && item.ContactlessProtocolProfileIdentifierName.Length != 4)
+            if (!string.IsNullOrEmpty(item.ContactlessProtocolProfileIdentifierName) && item.ContactlessProtocolProfileIdentifierName.Length != 4)
             {
                 errorMessages.AppendLine("Contactless Protocol Profiles: Contactless Protocol Profile Identifier Name must be of 2 bytes.");
             }
