@@ -871,9 +871,9 @@ namespace VelveNix.Loader
                 PORHelper.FetchedDataFromHttpResponse(sessionManager, response, out apduResponseSubProcess);
                 response = new ApduResponse(PORHelper.StatusWord_LastExecutedCommand);
             }
-            // Any SW1 other than 0x61 or 0x90 fails here, so the later checks only ever see those
-            // two success values.
-            if (response == null || (response.Sw1 != 97 && response.Sw1 != 144))
+            // Any SW1 other than 0x61 or 0x90 fails here, except 6985, which the next check
+            // reports as an applet already installed.
+            if (response == null || (response.Sw1 != 97 && response.Sw1 != 144 && response.Sw1Sw2 != "6985"))
             {
                 RaiseCustomMessageSent(new GenericEventArgs<string>("Installing of Applet Failed"));
                 throw new VelveNixException("Installing of Applet Failed");
