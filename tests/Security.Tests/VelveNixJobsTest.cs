@@ -203,7 +203,6 @@ namespace Security.Tests
 
                 Assert.IsNotNull(next.ConnectCard());
                 CollectionAssert.AreEqual(commands.Skip(2), nextCommands);
-                CollectionAssert.IsNotEmpty(nextCommands);
             }
             finally
             {

@@ -221,11 +221,6 @@ namespace Security.Tests
             Assert.AreEqual(0x906EUL, crc.Crctablefast(data));
         }
 
-        private static byte[] Hex(string hex)
-        {
-            return Enumerable.Range(0, hex.Length / 2).Select(i => Convert.ToByte(hex.Substring(i * 2, 2), 16)).ToArray();
-        }
-
         [Test]
         public void CardScanKeepsThePackagesOfEveryPage()
         {
@@ -243,7 +238,7 @@ namespace Security.Tests
         [Test]
         public void OtaLinkScanEndsOnAnUnexpectedStatus()
         {
-            // Over SCP80 a page of links that ends in another status is reported, and the scan goes on.
+            // Over SCP80 a page of links that ends in another status is reported, and paging ends.
             var session = new ScriptedSession("6310", "9000", "6A82");
             var messages = new List<string>();
             var manager = CardManagerOver(new SCP80(), session, new ObservableCollection<CardItem>());
@@ -260,6 +255,14 @@ namespace Security.Tests
             Assert.IsTrue(new RelayCommandParameterized(parameter => { }, null).CanExecute(null));
         }
 
+        private static byte[] Hex(string hex)
+        {
+            return Enumerable.Range(0, hex.Length / 2).Select(i => Convert.ToByte(hex.Substring(i * 2, 2), 16)).ToArray();
+        }
+
+        /// <summary>
+        /// A card manager for the configuration's protocol that talks to the given session.
+        /// </summary>
         private static CardManager CardManagerOver(object configuration, ISessionManager session, ObservableCollection<CardItem> cardItems)
         {
             var details = new Dictionary<string, Dictionary<GetStatusCommandTags, string>>();
