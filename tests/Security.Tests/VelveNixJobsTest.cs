@@ -167,6 +167,20 @@ namespace Security.Tests
                 execution.FinalCommand);
         }
 
+        [Test]
+        public void PackageUnderScp80CollectsItsLoadBlocks()
+        {
+            // As for the applet above: under SCP80 the package's LOAD commands follow its INSTALL
+            // [for load] into FinalCommand, the last block marked by P1 80, P2 counting the blocks.
+            var execution = new LoaderExecution { FinalCommand = "80E60200" };
+            typeof(LoaderExecution).GetField("sessionManager", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(execution, new SessionManager(string.Empty, new SCP02()) { OverConfiguration = new SCP80() });
+            typeof(LoaderExecution).GetMethod("LoadAllDataBlocks", BindingFlags.NonPublic | BindingFlags.Instance)
+                .Invoke(execution, new object[] { new List<byte[]> { new byte[] { 0xC4, 0x02 }, new byte[] { 0x01, 0x02 } } });
+
+            Assert.AreEqual("80E60200" + "80E8000002C402" + "80E8800102" + "0102", execution.FinalCommand);
+        }
+
         [TestCase("9000", "A000", "APDU Response Mismatch")]
         [TestCase("6A82", "", "APDU Status Mismatch")]
         public void LoaderStopsOnAnUnexpectedAnswer(string statusWord, string expectedData, string message)

@@ -227,11 +227,20 @@ namespace VelveNix.Loader
 
                         // If the security session sits under SCP80, the children only collected
                         // their commands into FinalCommand. The collected text is sent here as one
-                        // secured command and then cleared for the next security item.
+                        // secured command and then cleared for the next security item. A failed
+                        // send stops the run; otherwise the parent's SCP80 session is opened again
+                        // for the siblings that follow.
                         if (sessionManager.OverConfiguration != null)
                         {
-                            sessionManager.TransmitCommand(new ApduCommand(FinalCommand), true);
+                            ApduResponse response = sessionManager.TransmitCommand(new ApduCommand(FinalCommand), true);
                             FinalCommand = string.Empty;
+                            if (response == null || response.Sw1Sw2 != "9000" && response.Sw1 != 97 && response.Sw1 != 0x9F && response.Sw1 != 0x91)
+                            {
+                                RaiseCustomMessageSent(new GenericEventArgs<string>($"Command not successful, Response: {response}"));
+                                throw new VelveNixException($"Command not successful, Response: {response}");
+                            }
+                            sessionManager.OverConfiguration = null;
+                            ExecuteCommunicationProtocol((item as LoaderItemSecurityProtocol).ItemParent);
                         }
                         break;
 
@@ -785,8 +794,9 @@ namespace VelveNix.Loader
                     else
                     {
                         // Under an outer SCP80 configuration, the install command is only appended
-                        // to FinalCommand. LoadAllDataBlocks is not called on this path.
+                        // to FinalCommand, and LoadAllDataBlocks appends the load blocks after it.
                         FinalCommand += apduCommand.ToString();
+                        LoadAllDataBlocks(loadDataBlock);
                     }
                 }
                 catch (Exception ex)
@@ -1157,12 +1167,22 @@ namespace VelveNix.Loader
                 // IndexOf compares array references, so it finds this exact block. A block longer
                 // than 255 bytes makes Convert.ToByte throw, and more than 256 blocks make the P2
                 // cast wrap around.
-                commandResult = sessionManager.TransmitCommand(new ApduCommand(
+                ApduCommand loadCommand = new ApduCommand(
                     0x80,
                     0xE8,
                     (byte)(loadDataBlock.Count - loadDataBlock.IndexOf(data) - 1 == 0 ? 0x80 : 0x00),
                     (byte)(loadDataBlock.IndexOf(data)),
-                    Convert.ToByte(data.Length), data), true);
+                    Convert.ToByte(data.Length), data);
+
+                // Under an outer SCP80 configuration the LOAD command is not sent. It is appended
+                // to FinalCommand, like the install command before it.
+                if (sessionManager.OverConfiguration != null)
+                {
+                    FinalCommand += loadCommand.ToString();
+                    continue;
+                }
+
+                commandResult = sessionManager.TransmitCommand(loadCommand, true);
 
                 if (sessionManager.Configuration is SCP80)
                 {
@@ -1194,7 +1214,8 @@ namespace VelveNix.Loader
                 System.Threading.Thread.Sleep(50);
             }
 
-            RaiseCustomMessageSent(new GenericEventArgs<string>("Package Loaded"));
+            if (sessionManager.OverConfiguration == null)
+                RaiseCustomMessageSent(new GenericEventArgs<string>("Package Loaded"));
         }
     }
 }
